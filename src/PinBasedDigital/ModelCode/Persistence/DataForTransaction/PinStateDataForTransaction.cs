@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using NationalInstruments.Common;
+
+namespace NationalInstruments.PatternBasedDigital.Model
+{
+    public class VectorPinStateDataForTransaction
+    {
+        public VectorPinStateDataForTransaction(PinState[,] parallelPinStates, Dictionary<int, AutoCompressedList<PinState>> pinIndicesToScanPinStates)
+        {
+            ParallelPinStates = parallelPinStates;
+            PinIndicesToScanPinStates = pinIndicesToScanPinStates;
+        }
+
+        public PinState[,] ParallelPinStates { get; }
+
+        public Dictionary<int, AutoCompressedList<PinState>> PinIndicesToScanPinStates { get; }
+    }
+}
