@@ -18,10 +18,10 @@ namespace NationalInstruments.PatternBasedDigital.Model
         public int StartIndex { get; private set; }
         public int Count { get; private set; }
 
-        public void AdjustSlice(int? newStartIndex, int? newCount)
+        public void AdjustSlice(int? startIndex = null, int? count = null)
         {
-            if (newStartIndex != null) StartIndex = newStartIndex.Value;
-            if (newCount != null) Count = newCount.Value;
+            if (startIndex != null) StartIndex = startIndex.Value;
+            if (count != null) Count = count.Value;
         }
         void BoundsCheck(int index)
         {
