@@ -50,8 +50,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             actual.RemoveRange(30, 40);
             expected.RemoveRange(30, 40);
 
-            Assert.Equal(expected, actual.ToList());
-            Assert.Equal(expected.GetRange(5, 50), actual.GetRange(5, 50).ToList());
+            Assert.Equal(expected, actual.Select(x => x).ToList());
+            Assert.Equal(expected.GetRange(5, 50), actual.GetRange(5, 50).Select(x => x).ToList());
         }
 
         [Fact]
@@ -61,7 +61,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             var expected = new List<string>();
             ApplyEditsToBoth(actual, expected, i => i % 5 == 0 ? null : "item " + i);
 
-            Assert.Equal(expected, actual.ToList());
+            Assert.Equal(expected, actual.Select(x => x).ToList());
             Assert.Equal(expected[123], actual[123]);
         }
     }
