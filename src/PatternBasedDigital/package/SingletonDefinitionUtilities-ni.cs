@@ -1,6 +1,5 @@
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
-using NationalInstruments.Linking;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Xml.Linq;
-using NationalInstruments.Common.Diagnostics;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 

@@ -1,4 +1,3 @@
-using NationalInstruments.Common.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Linq;

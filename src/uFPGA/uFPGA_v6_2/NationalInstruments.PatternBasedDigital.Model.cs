@@ -188,7 +188,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
     }
     public class SourceStart : NationalInstruments.PatternBasedDigital.Model.Opcodes.Opcode
     {
-        public SourceStart(uint opcodeValue, string waveform) : base(opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.OpcodeSourceStart, OpcodeFlags.Capture | OpcodeFlags.Match, 0xB0000000u, waveform, OpcodeTargetReferenceType.Waveform) { }
+        public SourceStart(uint opcodeValue, string waveform) : base(opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.OpcodeSourceStart, OpcodeFlags.Capture | OpcodeFlags.Match, 0xB0000000u, waveform, OpcodeTargetReferenceType.SourceWaveform) { }
         public SourceStart() : this(0u, null) { }
         protected override string ArgumentsAsString() { return Target; }
         public static string Description { get { return "(" + NationalInstruments.PatternBasedDigital.Model.Resources.LocalizedStrings.OpcodeWaveformArgument + ")" + System.Environment.NewLine + System.Environment.NewLine + NationalInstruments.PatternBasedDigital.Model.Resources.LocalizedStrings.OpcodeSourceStartDescriptionDetails; } }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
-using NationalInstruments.TransactionModel;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

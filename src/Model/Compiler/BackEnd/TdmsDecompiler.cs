@@ -5,7 +5,6 @@ using System.Text;
 using NationalInstruments.Tdms;
 using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 using NationalInstruments.PatternBasedDigital.Model.Resources;
-using NationalInstruments.Semiconductor.Graphics;
 using NationalInstruments.Core;
 
 namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
@@ -694,6 +693,10 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             if (compressedLengths.Length != decompressedLengths.Length)
             {
                 throw new FormatException(LocalizedStrings.InvalidBinaryFileFormat);
+            }
+            if (compressedLengths.Length == 0)
+            {
+                return; // Written with vector comments off: the comment channels hold no blocks.
             }
 
             int maxVectorsPerCommentBlock = patternGroup.GetProperty("MaxVectorsPerCommentBlock").GetValue<int>();

@@ -172,7 +172,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
                 // If option on, have a comment on a line(s) before the actual line to prevent extra commentss inserted.
                 string[] vectorComments = null;
-                string vectorComment = Pattern.GetVectorComment(vectorIndex);
+                string vectorComment = Pattern.GetVectorComment(vectorIndex, 0);
                 if (!string.IsNullOrEmpty(vectorComment))
                 {
                     // because somebody removes empty strings from the ends of this array, we will require a non-null non-empty string to accompany this function to not do a split unnecessarily.

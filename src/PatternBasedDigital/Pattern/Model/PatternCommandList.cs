@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using NationalInstruments.Core;
 using NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd;
 using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd;
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

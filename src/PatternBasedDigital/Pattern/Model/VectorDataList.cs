@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Core;
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

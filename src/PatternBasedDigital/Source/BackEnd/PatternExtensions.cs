@@ -102,7 +102,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         {
             using (pattern.DisableTransactions())
             {
-                pattern.FromBinaryFile(binaryFilePath);
+                PatternExtensions.FromBinaryFile(pattern, binaryFilePath);
             }
         }
     }

@@ -1,3 +1,5 @@
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
+
 namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 {
     public static class PatternFileUtility

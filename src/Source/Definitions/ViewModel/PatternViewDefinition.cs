@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.Restricted;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using NationalInstruments;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.PatternBasedDigital.Model;
-using NationalInstruments.PatternBasedDigital.Model.Compiler.Resources;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;

@@ -4,7 +4,7 @@ using NationalInstruments.SourceModel;
 namespace NationalInstruments.PatternBasedDigital.Model
 {
 	public class TransactionEnlistingDisabler<T> : IDisposable
-		where T : Content, ISupportDisablingTransactionEnlisting
+		where T : Element, ISupportDisablingTransactionEnlisting
 	{
 		private readonly T _model;
 		private readonly bool _previousValue;

@@ -1,11 +1,7 @@
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.ExecutionSystemModel;
-using NationalInstruments.PatternBasedDigital.Model.CompositeStatements;
 using NationalInstruments.Semiconductor.Specifications;
-using NationalInstruments.Semiconductor.Specifications.ProductionModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SourceModel.Persistence.CustomNamespace;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

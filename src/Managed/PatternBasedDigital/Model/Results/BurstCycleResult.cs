@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
@@ -46,7 +47,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
 			Label = pattern.GetVectorLabel(Vector);
 			Opcode = pattern.GetVectorCommandAsString(Vector);
-			HasMatchOpcodeFlag = (pattern.GetVectorCommand(Vector).Flags & VectorFlags.ExpectedCapture) != 0;
+			HasMatchOpcodeFlag = (pattern.GetVectorCommand(Vector).Flags & OpcodeFlags.Match) != 0;
 			for (int i = 0; i < DUTCycleCount; i++)
 			{
 				_comments[i] = pattern.GetVectorComment(Vector, i);

@@ -69,7 +69,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         private static AxisData MakeAxisData(ShmooAxisSetup shmooAxisSetup, string shmooVariableName)
         {
-            if (shmooAxisSetup.ShmooType == ShmooSetupType.None)
+            if (shmooAxisSetup.ShmooType == ShmooType.None)
             {
                 // return a minimal axis with a single point at 0 so we will always do one run of the Shmoo, with no variable modificationsd
                 return new AxisData(string.Empty, new List<double>{0}, 1, string.Empty, string.Empty, null, null, false);

@@ -253,12 +253,12 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
 
         public static bool IsTokenKindForOpcode(TokenKind tokenKind)
         {
-            return tokenKind >= TokenKind.Pause && tokenKind <= TokenKind.Loop;
+            return tokenKind >= TokenKind.OpcodeCall && tokenKind <= TokenKind.OpcodeWriteRegister;
         }
 
         public static bool IsTokenKindForOpcodeFlag(TokenKind tokenKind)
         {
-            return tokenKind >= TokenKind.Wait && tokenKind <= TokenKind.Drive;
+            return tokenKind >= TokenKind.OpcodeFlagSource && tokenKind <= TokenKind.OpcodeFlagMatch;
         }
 
         public static char GetNewOpcodeDelimiter()

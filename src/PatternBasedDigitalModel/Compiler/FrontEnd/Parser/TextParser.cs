@@ -491,7 +491,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser
                     }
                     else
                     {
-                        Opcode opcode = SemanticAnalyzer.HandleVectorOpcode(_currentToken);
+                        IOpcode opcode = SemanticAnalyzer.HandleVectorOpcode(_currentToken);
                         opcode.ParseDeclaration(this);
                     }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NationalInstruments.Common;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

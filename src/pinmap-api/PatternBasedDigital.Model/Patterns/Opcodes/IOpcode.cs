@@ -1,4 +1,5 @@
 using System;
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

@@ -6,7 +6,7 @@ using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd;
 using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser;
 using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex;
 
-namespace NationalInstruments.PatternBasedDigital.Model
+namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
 {
     /// <summary>
     /// Base class for opcodes.

@@ -3,10 +3,8 @@ using System.Linq;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.PatternBasedDigital.Model.Resources;
 using NationalInstruments.Semiconductor.Specifications;
-using NationalInstruments.Semiconductor.Specifications.ProductionModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SourceModel.Persistence.XmlPersistence;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {

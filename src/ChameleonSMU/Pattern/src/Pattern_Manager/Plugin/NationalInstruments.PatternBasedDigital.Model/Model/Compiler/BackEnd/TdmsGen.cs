@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using NationalInstruments.Tdms;
+using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 {
