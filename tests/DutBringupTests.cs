@@ -12,6 +12,7 @@ using Xunit;
 
 namespace NationalInstruments.PatternBasedDigital.Model.Tests
 {
+    [Collection(FormulaResolverCollection.Name)]
     public class DutBringupTests
     {
         private static UnitAwareNumericValue Value(string text) => text == null ? null : UnitAwareNumericValue.Parse(text, CultureInfo.InvariantCulture);

@@ -8,6 +8,12 @@ namespace NationalInstruments.Semiconductor.Specifications
     {
         /// <summary>High impedance.</summary>
         HighZ,
+
+        /// <summary>The active load sources or sinks the commutating current.</summary>
+        ActiveLoad,
+
+        /// <summary>The pin is terminated to the termination voltage.</summary>
+        Vterm,
     }
 
     /// <summary>
@@ -17,5 +23,8 @@ namespace NationalInstruments.Semiconductor.Specifications
     {
         /// <summary>At the instrument's output terminals.</summary>
         Local,
+
+        /// <summary>At the remote sense terminals.</summary>
+        Remote,
     }
 }

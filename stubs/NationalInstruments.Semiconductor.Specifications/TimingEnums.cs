@@ -8,6 +8,9 @@ namespace NationalInstruments.Semiconductor.Specifications
     {
         /// <summary>One set of edges per vector.</summary>
         One = 1,
+
+        /// <summary>Two sets of edges per vector.</summary>
+        Two = 2,
     }
 
     /// <summary>
@@ -17,6 +20,15 @@ namespace NationalInstruments.Semiconductor.Specifications
     {
         /// <summary>Non-return: the drive data edge holds until the next vector.</summary>
         NR,
+
+        /// <summary>Return to low: the drive data edge drives the data, the drive return edge drives low.</summary>
+        RL,
+
+        /// <summary>Return to high: the drive data edge drives the data, the drive return edge drives high.</summary>
+        RH,
+
+        /// <summary>Surround by complement: the complement of the data is driven outside the drive data and drive return edges.</summary>
+        SBC,
     }
 
     /// <summary>
