@@ -16,20 +16,14 @@ namespace NationalInstruments.DynamicProperties
         public PropertySymbol(string name, Type ownerType, Func<Element, object> getter, Action<Element, object> setter, IElementPropertySerializer serializer, object defaultValue)
         {
             Name = name;
-            OwnerType = ownerType;
             _getter = getter;
             _setter = setter;
             Serializer = serializer;
-            DefaultValue = defaultValue;
         }
 
         public string Name { get; }
 
-        public Type OwnerType { get; }
-
         public IElementPropertySerializer Serializer { get; }
-
-        public object DefaultValue { get; }
 
         /// <summary>
         /// Gets the property's value on <paramref name="element"/>.

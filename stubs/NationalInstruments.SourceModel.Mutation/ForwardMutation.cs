@@ -14,16 +14,10 @@ namespace NationalInstruments.SourceModel.Mutation
         protected ForwardMutation(string version, DateTime date)
         {
             Version = VersionExtensions.Parse(version);
-            Date = date;
         }
 
         /// <inheritdoc/>
         public Version Version { get; }
-
-        /// <summary>
-        /// Gets the date the upgrade was written.
-        /// </summary>
-        public DateTime Date { get; }
 
         /// <inheritdoc/>
         public abstract bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces);

@@ -28,11 +28,6 @@ namespace NationalInstruments
         /// </summary>
         public long Bits { get; }
 
-        /// <summary>
-        /// Gets whether every bit of <paramref name="flag"/> is set here.
-        /// </summary>
-        public bool HasFlag(T flag) => (Bits & flag.Bits) == flag.Bits;
-
         public bool Equals(T other) => !ReferenceEquals(other, null) && other.Bits == Bits;
 
         public override bool Equals(object obj) => Equals(obj as T);
