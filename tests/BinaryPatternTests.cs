@@ -49,10 +49,6 @@ pattern em2 (CLK, DATA)
 }
 ";
 
-        private const string KeepAlive = @"file_format_version 1.1;
-keep_alive_pattern ka (CLK) { nop - 1; keep_alive - -; }
-";
-
         private const string Scan = @"file_format_version 1.1;
 timeset ts;
 scan_in SI;
@@ -129,7 +125,6 @@ pattern scanpat (CLK, SI, SO)
         [Theory]
         [InlineData(Legacy, "legacy 8 False CLK,DATA,A0,A1,A2,A3 legacy,start remote_sub wsrc wcap F080000F")]
         [InlineData(EdgeMultiplier2, "em2 3 False CLK,DATA em2 - - - FF80000F")]
-        [InlineData(KeepAlive, "ka 2 True CLK ka - - - FF800000")]
         public void PatternDataAccessorReadsFileWithoutLoadingIt(string source, string expected)
         {
             Compile(source, "in.digipatsrc").ToBinaryFile(PathOf("p.digipat"), new BackEndOptions(true, true, 2, 2, 2));

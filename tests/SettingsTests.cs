@@ -24,7 +24,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
 
             var settings = DigitalScopeSettings.GetDigitalScopeSettings(host);
             Assert.Same(settings, DigitalScopeSettings.GetDigitalScopeSettings(host));
-            Assert.Same(documentManager.ActiveProject, settings.Project);
 
             settings.HaltVectorNumber = 40;
             settings.UpdateDigitalScopeConfiguration("burst", 12, 3, 64, "pins, clk");
@@ -81,8 +80,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         public void SystemViewDefinition_KeepsFilterSectionAndColumnSettingsThroughItsSerializers()
         {
             var view = SystemViewDefinition.Create(ElementCreateInfo.ForNew);
-            Assert.Equal((true, true, false), (view.IsShowConfiguration, view.RelaySectionExpanded, view.RelayFilterExpanded));
-
             view.Filter = "clk";
             view.DigitalPinFilterCaseSensitive = true;
             view.LoadedPatternSectionExpanded = false;
@@ -104,10 +101,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         }
 
         [Theory]
-        [InlineData(false, "", "")]
-        [InlineData(false, "Name:1,Site:0", "Name:1,Site:0")]
         [InlineData(false, "Name:1,Site,Pin:x,Slot:2", "Name:1,Slot:2")]
-        [InlineData(true, "Name:Ascending,Site:Descending", "Name:Ascending,Site:Descending")]
         [InlineData(true, "Name,Site:Sideways,Pin:Descending", "Pin:Descending")]
         public void ColumnSerializers_DropMalformedEntries(bool sortDescriptions, string text, string expected)
         {

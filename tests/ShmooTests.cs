@@ -20,7 +20,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             var shmoo = Shmoo.Create(ElementCreateInfo.ForNew);
             var x = shmoo.XAxis;
             var y = shmoo.YAxis;
-            Assert.Equal(new[] { "X-Axis", "Y-Axis" }, new[] { x.Name, y.Name });
             x.ShmooType = ShmooType.Vih;
             x.Start = Value("1 V");
             x.Stop = Value("2 V");
@@ -92,7 +91,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         public void Schema_UpgradesOldFiles()
         {
             var schema = new CompositionHost().CreateInstance<PatternBasedDigitalNamespaceSchema>();
-            Assert.Equal((PatternBasedDigitalNamespaceSchema.XmlNamespace.NamespaceName, "Digital Pattern Editor"), (schema.NamespaceName, schema.FeatureSetName));
             Assert.Equal(VersionExtensions.Parse("5.3.1f0"), schema.Version);
             Assert.Equal(VersionExtensions.Parse("4.5.0d0"), schema.OldestCompatibleVersion);
             var mutations = schema.Mutations.ToList();

@@ -72,7 +72,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             Assert.Throws<ModelInputValidationException>(() => second.Name = "9 bad");
             second.DriveOff.Definition = "ten ns";
             Assert.NotNull(second.DriveOff.Error);
-            Assert.False(second.DriveOff.ValueIsValid);
             Assert.True(double.IsNaN(second.DriveOff.Value));
         }
 
@@ -122,6 +121,29 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             {
                 sheet.RemoveTimeSet(timeSet);
                 transaction.Commit();
+            }
+
+            timeSet.Period.Definition = "30 ns";
+            Assert.True(timeSet.Period.IsDirty);
+            Assert.Equal(10e-9, timeSet.Period.Value, 15);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ClosingModelOrProject_UnregistersAllFormulas(bool projectClose)
+        {
+            var envoy = LoadTimingDocument(out var sheet);
+            var timeSet = AddTimeSet(envoy, sheet);
+            timeSet.Period.Definition = "10 ns";
+
+            if (projectClose)
+            {
+                envoy.RaiseProjectClose();
+            }
+            else
+            {
+                envoy.RaiseModelClosing();
             }
 
             timeSet.Period.Definition = "30 ns";

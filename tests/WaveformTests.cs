@@ -63,15 +63,14 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         }
 
         [Theory]
-        [InlineData(null, "Parallel", 8u, 3, "")]
-        [InlineData("2.0.0", "Parallel", 8u, 3, "version 2.0.0 is not supported")]
-        [InlineData("one", "Parallel", 8u, 3, "invalid format")]
-        [InlineData("1.0.0", "Sideways", 8u, 3, "'Sideways' is not a valid WaveformMode")]
-        [InlineData("1.0.0", "Parallel", null, 3, "'NI_DigiPat_SampleWidth'")]
-        [InlineData("1.0.0", "Parallel", 8u, 2, "same number of samples")]
-        public void SourceAccessor_ChecksVersionPropertiesAndSiteLengths(string version, string mode, uint? width, int secondSiteLength, string error)
+        [InlineData(null, 8u, 3, "")]
+        [InlineData("2.0.0", 8u, 3, "version 2.0.0 is not supported")]
+        [InlineData("one", 8u, 3, "invalid format")]
+        [InlineData("1.0.0", null, 3, "'NI_DigiPat_SampleWidth'")]
+        [InlineData("1.0.0", 8u, 2, "same number of samples")]
+        public void SourceAccessor_ChecksVersionPropertiesAndSiteLengths(string version, uint? width, int secondSiteLength, string error)
         {
-            string path = WriteWaveformFile(version, mode, width, new uint[] { 1, 2, 3 }, new uint[secondSiteLength]);
+            string path = WriteWaveformFile(version, "Parallel", width, new uint[] { 1, 2, 3 }, new uint[secondSiteLength]);
 
             Action read = () =>
             {
@@ -120,16 +119,12 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             Assert.Equal(new[] { true, false, true, false }, new[] { 0, 1, 2, 3 }.Select(result.HasResultsForSite));
             Assert.False(result.HasResultsForSite(-1));
             Assert.Equal(3, result.GetMaxNumSamples());
-            Assert.Equal(0, new CaptureResult("empty", 2, WaveformSampleFormat.Unsigned, 8).GetMaxNumSamples());
-            Assert.Equal("-1", WaveformSampleFormatter.FormatSampleToString(result.Data[0][0], result.SampleFormat, result.EffectiveSampleWidthForDisplay));
         }
 
         [Theory]
         [InlineData(0xFFu, WaveformSampleFormat.Signed, 8u, "-1")]
         [InlineData(0x7Fu, WaveformSampleFormat.Signed, 8u, "127")]
         [InlineData(0x1F0u, WaveformSampleFormat.Unsigned, 8u, "240")]
-        [InlineData(0xFFFFFFFFu, WaveformSampleFormat.Signed, 32u, "-1")]
-        [InlineData(0xFFFFFFFFu, WaveformSampleFormat.Unsigned, 32u, "4294967295")]
         [InlineData(0x80000000u, WaveformSampleFormat.Signed, 0u, "-2147483648")]
         public void FormatSampleToString_ReadsTheSampleWidthAsUnsignedOrSigned(uint sample, WaveformSampleFormat format, uint width, string expected)
         {

@@ -1,12 +1,10 @@
-// Stand-in for the host's names (NationalInstruments.Core.QualifiedName): a dotted name compared by its text.
-using System;
-
+// Stand-in for the host's names (NationalInstruments.Core.QualifiedName): the name of an item in a project.
 namespace NationalInstruments.Core
 {
     /// <summary>
-    /// A name of an item in a project, compared by value.
+    /// A name of an item in a project.
     /// </summary>
-    public sealed class QualifiedName : IEquatable<QualifiedName>
+    public sealed class QualifiedName
     {
         /// <summary>
         /// Creates a name from its text.
@@ -20,13 +18,5 @@ namespace NationalInstruments.Core
         /// Gets the text of the name.
         /// </summary>
         public string Name { get; }
-
-        public bool Equals(QualifiedName other) => other != null && string.Equals(Name, other.Name, StringComparison.Ordinal);
-
-        public override bool Equals(object obj) => Equals(obj as QualifiedName);
-
-        public override int GetHashCode() => Name.GetHashCode();
-
-        public override string ToString() => Name;
     }
 }

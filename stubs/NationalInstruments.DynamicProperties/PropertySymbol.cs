@@ -6,22 +6,19 @@ using NationalInstruments.SourceModel.Persistence;
 namespace NationalInstruments.DynamicProperties
 {
     /// <summary>
-    /// A named property of an element type, with its accessors, serializer and default value.
+    /// A property of an element type, with its accessors and serializer.
     /// </summary>
     public sealed class PropertySymbol
     {
         private readonly Func<Element, object> _getter;
         private readonly Action<Element, object> _setter;
 
-        public PropertySymbol(string name, Type ownerType, Func<Element, object> getter, Action<Element, object> setter, IElementPropertySerializer serializer, object defaultValue)
+        public PropertySymbol(Func<Element, object> getter, Action<Element, object> setter, IElementPropertySerializer serializer)
         {
-            Name = name;
             _getter = getter;
             _setter = setter;
             Serializer = serializer;
         }
-
-        public string Name { get; }
 
         public IElementPropertySerializer Serializer { get; }
 

@@ -9,8 +9,8 @@ namespace NationalInstruments.Semiconductor.Specifications
         /// <summary>Gets or sets the time set name.</summary>
         string Name { get; set; }
 
-        /// <summary>Gets or sets the comment.</summary>
-        string Comment { get; set; }
+        /// <summary>Gets the comment.</summary>
+        string Comment { get; }
 
         /// <summary>Gets the period formula.</summary>
         Formula Period { get; }
@@ -35,7 +35,7 @@ namespace NationalInstruments.Semiconductor.Specifications
         public string Name { get; set; }
 
         /// <inheritdoc/>
-        public string Comment { get; set; }
+        public string Comment { get; }
 
         /// <inheritdoc/>
         public Formula Period { get; }

@@ -18,7 +18,7 @@ namespace NationalInstruments.Semiconductor.Specifications
         IEnumerable<IPinGroup> GetPinGroups { get; }
 
         /// <summary>Gets the relay groups in file order.</summary>
-        IEnumerable<IRelayGroup> RelayGroups { get; }
+        IEnumerable<RelayGroup> RelayGroups { get; }
     }
 
     /// <summary>
@@ -29,12 +29,12 @@ namespace NationalInstruments.Semiconductor.Specifications
         private readonly Dictionary<string, IPin> _nameToPin = new Dictionary<string, IPin>();
         private readonly Dictionary<string, IPinGroup> _nameToPinGroup = new Dictionary<string, IPinGroup>();
         private readonly List<IPinGroup> _pinGroups = new List<IPinGroup>();
-        private readonly List<IRelayGroup> _relayGroups = new List<IRelayGroup>();
+        private readonly List<RelayGroup> _relayGroups = new List<RelayGroup>();
 
         /// <summary>
         /// Initializes a pin map; names must be unique among the pins and among the pin groups.
         /// </summary>
-        public PinMap(IEnumerable<IPin> pins, IEnumerable<IPinGroup> pinGroups, IEnumerable<IRelayGroup> relayGroups)
+        public PinMap(IEnumerable<IPin> pins, IEnumerable<IPinGroup> pinGroups, IEnumerable<RelayGroup> relayGroups)
         {
             foreach (var pin in pins)
             {
@@ -60,6 +60,6 @@ namespace NationalInstruments.Semiconductor.Specifications
         public IEnumerable<IPinGroup> GetPinGroups => _pinGroups;
 
         /// <inheritdoc/>
-        public IEnumerable<IRelayGroup> RelayGroups => _relayGroups;
+        public IEnumerable<RelayGroup> RelayGroups => _relayGroups;
     }
 }

@@ -31,9 +31,7 @@ namespace NationalInstruments.Semiconductor.Specifications
             var pins = Unique(path, Items(root, "Pins", "DUTPin", "SystemPin").Select(x => x.Name.LocalName == "DUTPin"
                 ? (IPin)new DUTPin(Name(path, x, "name"))
                 : new SystemPin(Name(path, x, "name"))), x => x.Name);
-            var relays = Unique(path, Items(root, "Relays", "SiteRelay", "SystemRelay").Select(x => x.Name.LocalName == "SiteRelay"
-                ? (IRelay)new SiteRelay(Name(path, x, "name"))
-                : new SystemRelay(Name(path, x, "name"))), x => x.Name);
+            var relays = Unique(path, Items(root, "Relays", "SiteRelay", "SystemRelay").Select(x => new Relay(Name(path, x, "name"))), x => x.Name);
             var groupElements = Unique(path, Items(root, "PinGroups", "PinGroup"), x => Name(path, x, "name"));
 
             var pinGroups = new Dictionary<string, IPinGroup>();
@@ -73,10 +71,10 @@ namespace NationalInstruments.Semiconductor.Specifications
             var relayGroups = Items(root, "RelayGroups", "RelayGroup").Select(x =>
             {
                 string name = Name(path, x, "name");
-                return (IRelayGroup)new RelayGroup(name, Children(x, "RelayReference").Select(r =>
+                return new RelayGroup(name, Children(x, "RelayReference").Select(r =>
                 {
                     string relayName = Name(path, r, "relay");
-                    IRelay relay;
+                    Relay relay;
                     if (!relays.TryGetValue(relayName, out relay))
                     {
                         throw Invalid(path, "relay group '" + name + "' references the unknown relay '" + relayName + "'");

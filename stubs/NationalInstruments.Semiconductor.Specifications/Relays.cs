@@ -5,81 +5,41 @@ using System.Linq;
 namespace NationalInstruments.Semiconductor.Specifications
 {
     /// <summary>
-    /// A relay of a pin map.
+    /// A relay of a pin map, a site relay or a system relay (callers tell relays apart only by name).
     /// </summary>
-    public interface IRelay
+    public class Relay
     {
+        /// <summary>Initializes a relay.</summary>
+        public Relay(string name)
+        {
+            Name = name;
+        }
+
         /// <summary>Gets the relay name.</summary>
-        string Name { get; }
-    }
-
-    /// <summary>
-    /// A relay that exists once per site.
-    /// </summary>
-    public class SiteRelay : IRelay
-    {
-        /// <summary>Initializes a site relay.</summary>
-        public SiteRelay(string name)
-        {
-            Name = name;
-        }
-
-        /// <inheritdoc/>
-        public string Name { get; }
-    }
-
-    /// <summary>
-    /// A relay shared by all sites.
-    /// </summary>
-    public class SystemRelay : IRelay
-    {
-        /// <summary>Initializes a system relay.</summary>
-        public SystemRelay(string name)
-        {
-            Name = name;
-        }
-
-        /// <inheritdoc/>
         public string Name { get; }
     }
 
     /// <summary>
     /// A named group of relays.
     /// </summary>
-    public interface IRelayGroup
+    public class RelayGroup
     {
-        /// <summary>Gets the group name.</summary>
-        string Name { get; }
+        private readonly Relay[] _relayReferences;
 
-        /// <summary>Gets the relays of the group, in file order.</summary>
-        IRelay[] RelayReferences { get; }
+        /// <summary>Initializes a relay group.</summary>
+        public RelayGroup(string name, Relay[] relayReferences)
+        {
+            Name = name;
+            _relayReferences = relayReferences;
+        }
+
+        /// <summary>Gets the group name.</summary>
+        public string Name { get; }
 
         /// <summary>Returns the group's relay of that name, or null.</summary>
-        IRelay TryGetRelayReferenceByName(string relayName);
-    }
-
-    /// <summary>
-    /// A named group of relays.
-    /// </summary>
-    public class RelayGroup : IRelayGroup
-    {
-        /// <summary>Initializes a relay group.</summary>
-        public RelayGroup(string name, IRelay[] relayReferences)
+        public Relay TryGetRelayReferenceByName(string relayName)
         {
-            Name = name;
-            RelayReferences = relayReferences;
-        }
-
-        /// <inheritdoc/>
-        public string Name { get; }
-
-        /// <inheritdoc/>
-        public IRelay[] RelayReferences { get; }
-
-        /// <inheritdoc/>
-        public IRelay TryGetRelayReferenceByName(string relayName)
-        {
-            return RelayReferences.FirstOrDefault(x => string.Equals(x.Name, relayName, StringComparison.Ordinal));
+            return _relayReferences.FirstOrDefault(x => string.Equals(x.Name, relayName, StringComparison.Ordinal));
         }
     }
 }

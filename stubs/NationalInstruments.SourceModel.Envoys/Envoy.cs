@@ -20,15 +20,14 @@ namespace NationalInstruments.SourceModel.Envoys
 
         /// <summary>
         /// Creates an envoy named <paramref name="name"/> for <paramref name="referenceElement"/> (null when the document is not
-        /// loaded; then <see cref="FileService"/> tells where it is stored) and attaches the element to it.
+        /// loaded; then its <see cref="ReferencedFileService"/> tells where it is stored) and attaches the element to it.
         /// </summary>
         public Envoy(string name, Element referenceElement, ICompositionHost host = null)
         {
             Name = new QualifiedName(name);
             Host = host ?? referenceElement?.Host;
             ReferenceElement = referenceElement;
-            FileService = new ReferencedFileService(this);
-            _services.Add(FileService);
+            _services.Add(new ReferencedFileService(this));
             referenceElement?.AttachToEnvoy(this);
         }
 
@@ -53,11 +52,6 @@ namespace NationalInstruments.SourceModel.Envoys
         public Definition ReferenceDefinition => ReferenceElement as Definition;
 
         /// <summary>
-        /// Gets the service telling where the document is stored; the host sets its path and dirty flag.
-        /// </summary>
-        public ReferencedFileService FileService { get; }
-
-        /// <summary>
         /// Gets the transaction manager of the document (of the envoy itself when none is loaded).
         /// </summary>
         public TransactionManager TransactionManager => ReferenceElement?.TransactionManager ?? _ownTransactionManager;
@@ -75,11 +69,7 @@ namespace NationalInstruments.SourceModel.Envoys
         /// <summary>
         /// Attaches a service.
         /// </summary>
-        public void AddService(EnvoyService service)
-        {
-            service.AssociatedEnvoy = this;
-            _services.Add(service);
-        }
+        public void AddService(EnvoyService service) => _services.Add(service);
 
         /// <summary>
         /// Creates a new definition of the kind <paramref name="createInfo"/> names, through the static factory method marked with a

@@ -1,5 +1,5 @@
 // Stand-in for the host editor's project items (NationalInstruments.SourceModel.Envoys): services attached to envoys, their factories and
-// the attributes binding them.
+// the attributes binding them (inert: the host, or a test, attaches services with CreateServiceFor).
 using System;
 
 namespace NationalInstruments.SourceModel.Envoys
@@ -9,11 +9,6 @@ namespace NationalInstruments.SourceModel.Envoys
     /// </summary>
     public abstract class EnvoyService
     {
-        /// <summary>
-        /// Gets the envoy the service is attached to.
-        /// </summary>
-        public Envoy AssociatedEnvoy { get; internal set; }
-
         protected virtual void OnModelLoaded(Envoy associatedEnvoy)
         {
         }
@@ -59,10 +54,7 @@ namespace NationalInstruments.SourceModel.Envoys
     {
         public ExportEnvoyServiceFactoryAttribute(Type serviceType)
         {
-            ServiceType = serviceType;
         }
-
-        public Type ServiceType { get; }
     }
 
     /// <summary>
@@ -73,10 +65,7 @@ namespace NationalInstruments.SourceModel.Envoys
     {
         public BindsToKeywordAttribute(string keyword)
         {
-            Keyword = keyword;
         }
-
-        public string Keyword { get; }
     }
 
     /// <summary>

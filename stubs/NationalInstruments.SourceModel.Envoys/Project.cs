@@ -90,7 +90,7 @@ namespace NationalInstruments.SourceModel.Envoys
         /// <summary>
         /// Gets the envoys named <paramref name="name"/>.
         /// </summary>
-        public IEnumerable<Envoy> Resolve(QualifiedName name) => _envoy.EmbeddedEnvoys.Where(e => e.Name.Equals(name));
+        public IEnumerable<Envoy> Resolve(QualifiedName name) => _envoy.EmbeddedEnvoys.Where(e => e.Name.Name == name.Name);
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the host editor's persistence (NationalInstruments.SourceModel.Persistence): attributes naming parser factories and parsable namespaces.
+// Stand-in for the host editor's persistence (NationalInstruments.SourceModel.Persistence): attributes naming parser factories and parsable namespaces
+// (inert: the stand-in host parses no XML).
 using System;
 
 namespace NationalInstruments.SourceModel.Persistence
@@ -11,13 +12,7 @@ namespace NationalInstruments.SourceModel.Persistence
     {
         public XmlParserFactoryMethodAttribute(string elementName, string elementNamespace)
         {
-            ElementName = elementName;
-            Namespace = elementNamespace;
         }
-
-        public string ElementName { get; }
-
-        public string Namespace { get; }
     }
 
     /// <summary>
@@ -28,12 +23,6 @@ namespace NationalInstruments.SourceModel.Persistence
     {
         public ParsableNamespaceSchemaAttribute(string namespaceName, string version)
         {
-            NamespaceName = namespaceName;
-            Version = version;
         }
-
-        public string NamespaceName { get; }
-
-        public string Version { get; }
     }
 }

@@ -32,13 +32,7 @@ namespace NationalInstruments.SourceModel.Persistence
     {
         protected NamespaceSchema(Assembly assembly)
         {
-            Assembly = assembly;
         }
-
-        /// <summary>
-        /// Gets the assembly holding the namespace's elements.
-        /// </summary>
-        public Assembly Assembly { get; }
 
         /// <summary>
         /// Gets the current version.
@@ -72,29 +66,23 @@ namespace NationalInstruments.SourceModel.Persistence
     public static class VersionExtensions
     {
         private const string Phases = "dabf";
-        private static readonly Regex VersionText = new Regex(@"^(\d+)\.(\d+)\.(\d+)([dabf])(\d+)$");
+        private static readonly Regex VersionText = new Regex(@"^(\d+)\.(\d+)\.(\d+)([dabf])(\d{1,6})$");
 
         /// <summary>
-        /// Parses "major.minor.fix" followed by a phase letter and a build number (e.g. "5.3.1f0"), into a
+        /// Parses "major.minor.fix" followed by a phase letter and a build number of up to six digits (e.g. "5.3.1f0"), into a
         /// <see cref="Version"/> that orders by the numbers, then by phase (d &lt; a &lt; b &lt; f), then by build.
-        /// Texts without a phase letter are read as plain version numbers.
         /// </summary>
+        /// <exception cref="FormatException">The text is not such a version.</exception>
         public static Version Parse(string text)
         {
             var match = VersionText.Match(text ?? string.Empty);
             if (!match.Success)
             {
-                return Version.Parse(text);
+                throw new FormatException("Not a version text like 5.3.1f0: " + text);
             }
 
             int Number(int group) => int.Parse(match.Groups[group].Value, CultureInfo.InvariantCulture);
-            int build = Number(5);
-            if (build >= 1000000)
-            {
-                throw new FormatException("Build number too large: " + text);
-            }
-
-            return new Version(Number(1), Number(2), Number(3), (Phases.IndexOf(match.Groups[4].Value[0]) * 1000000) + build);
+            return new Version(Number(1), Number(2), Number(3), (Phases.IndexOf(match.Groups[4].Value[0]) * 1000000) + Number(5));
         }
     }
 }

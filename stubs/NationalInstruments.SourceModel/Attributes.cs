@@ -1,4 +1,5 @@
-// Stand-in for the host editor's document framework (NationalInstruments.SourceModel): attributes that export definition factories and keywords.
+// Stand-in for the host editor's document framework (NationalInstruments.SourceModel): attributes that export definition factories and keywords
+// (only the definition factory's is read here, by Envoy.AddNewEmbeddedDefinitionReference; the others are inert).
 using System;
 
 namespace NationalInstruments.SourceModel
@@ -33,13 +34,7 @@ namespace NationalInstruments.SourceModel
     {
         public ModelDefinitionTypeAttribute(string name, string definitionNamespace)
         {
-            Name = name;
-            Namespace = definitionNamespace;
         }
-
-        public string Name { get; }
-
-        public string Namespace { get; }
     }
 
     /// <summary>
@@ -50,9 +45,6 @@ namespace NationalInstruments.SourceModel
     {
         public StaticBindingKeywordsAttribute(params string[] keywords)
         {
-            Keywords = keywords;
         }
-
-        public string[] Keywords { get; }
     }
 }

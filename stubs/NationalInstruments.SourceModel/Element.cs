@@ -80,7 +80,7 @@ namespace NationalInstruments.SourceModel
         public static PropertySymbol ExposeStaticProperty<TElement>(string name, Func<TElement, object> getter, Action<TElement, object> setter, IElementPropertySerializer serializer, object defaultValue)
             where TElement : Element
         {
-            return new PropertySymbol(name, typeof(TElement), e => getter((TElement)e), (e, v) => setter((TElement)e, v), serializer, defaultValue);
+            return new PropertySymbol(e => getter((TElement)e), (e, v) => setter((TElement)e, v), serializer);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
-// Stand-in for the host editor's document framework (NationalInstruments.SourceModel): what an element is created with, and the post-parse fixups.
+// Stand-in for the host editor's document framework (NationalInstruments.SourceModel): what an element is created with. The stand-in host
+// parses no saved files: elements are only created new, so no post-parse fixup is ever registered or run.
 using System;
-using System.Collections.Generic;
 using NationalInstruments.Composition;
 using NationalInstruments.SourceModel.Persistence;
 
@@ -42,10 +42,9 @@ namespace NationalInstruments.SourceModel
         /// <summary>
         /// Creates a create info.
         /// </summary>
-        public ElementCreateInfo(ICompositionHost host = null, bool forParse = false)
+        public ElementCreateInfo(ICompositionHost host = null)
         {
             Host = host;
-            ForParse = forParse;
         }
 
         /// <summary>
@@ -56,39 +55,26 @@ namespace NationalInstruments.SourceModel
         /// <inheritdoc/>
         public ICompositionHost Host { get; }
 
-        /// <inheritdoc/>
-        public bool ForParse { get; }
+        /// <summary>
+        /// Gets false: the stand-in host creates elements only new.
+        /// </summary>
+        public bool ForParse => false;
 
         /// <inheritdoc/>
         public FixupRegistrar FixupRegistrar { get; } = new FixupRegistrar();
     }
 
     /// <summary>
-    /// Collects the actions to run once a file is parsed.
+    /// Takes the actions a parser runs once a file is parsed; elements register them only when created for a parse, which
+    /// the stand-in host never does.
     /// </summary>
     public class FixupRegistrar
     {
-        private readonly List<KeyValuePair<Element, Action<Element, IElementServices>>> _fixups = new List<KeyValuePair<Element, Action<Element, IElementServices>>>();
-
         /// <summary>
-        /// Registers an action to run on <paramref name="element"/> after the parse.
+        /// Registers an action to run on <paramref name="element"/> after the parse (not reached: nothing is parsed here).
         /// </summary>
         public void RegisterPostParseFixup(Element element, Action<Element, IElementServices> fixup)
         {
-            _fixups.Add(new KeyValuePair<Element, Action<Element, IElementServices>>(element, fixup));
-        }
-
-        /// <summary>
-        /// Runs the registered actions in order, once (the parser calls this when the file is read).
-        /// </summary>
-        public void RunPostParseFixups(IElementServices services = null)
-        {
-            var fixups = _fixups.ToArray();
-            _fixups.Clear();
-            foreach (var fixup in fixups)
-            {
-                fixup.Value(fixup.Key, services);
-            }
         }
     }
 }

@@ -65,7 +65,7 @@ namespace NationalInstruments.SourceModel
     {
         public OwnerComponentChange(TOwner owner, TComponent component, OwnerComponentChangeType changeType)
         {
-            Owner = owner;
+            IsValid = owner != null && component != null;
             Component = component;
             ChangeType = changeType;
         }
@@ -73,9 +73,7 @@ namespace NationalInstruments.SourceModel
         /// <summary>
         /// Gets whether this is an owner change of the asked types.
         /// </summary>
-        public bool IsValid => Owner != null && Component != null;
-
-        public TOwner Owner { get; }
+        public bool IsValid { get; }
 
         public TComponent Component { get; }
 

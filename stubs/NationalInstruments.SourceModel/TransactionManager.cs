@@ -70,7 +70,7 @@ namespace NationalInstruments.SourceModel
         /// </summary>
         public IActiveTransaction BeginTransaction(string name, TransactionPurpose purpose)
         {
-            var transaction = new ActiveTransaction(this, name, purpose);
+            var transaction = new ActiveTransaction(this);
             _open.Add(transaction);
             return transaction;
         }
@@ -122,16 +122,10 @@ namespace NationalInstruments.SourceModel
         {
             private readonly TransactionManager _manager;
 
-            public ActiveTransaction(TransactionManager manager, string name, TransactionPurpose purpose)
+            public ActiveTransaction(TransactionManager manager)
             {
                 _manager = manager;
-                Name = name;
-                Purpose = purpose;
             }
-
-            public string Name { get; }
-
-            public TransactionPurpose Purpose { get; }
 
             public List<TransactionItem> Items { get; } = new List<TransactionItem>();
 

@@ -12,7 +12,6 @@ namespace NationalInstruments.Tdms
     public sealed class TdmsChannel
     {
         private readonly TdmsFile _file;
-        private readonly Type _elementType;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TdmsChannel"/> class with no values.
@@ -22,8 +21,7 @@ namespace NationalInstruments.Tdms
             _file = file;
             Name = name;
             DataType = dataType;
-            _elementType = TdmsFile.GetElementType((int)dataType);
-            Values = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(_elementType));
+            Values = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(TdmsFile.GetElementType((int)dataType)));
         }
 
         /// <summary>
@@ -55,20 +53,12 @@ namespace NationalInstruments.Tdms
         }
 
         /// <summary>
-        /// Appends values after those already in the channel; values of another type are converted to the element type.
+        /// Appends values, of the element type, after those already in the channel.
         /// </summary>
         public void AppendData<T>(T[] values)
         {
             _file.MarkModified();
-            if (Values is List<T> list)
-            {
-                list.AddRange(values);
-                return;
-            }
-            foreach (T value in values)
-            {
-                Values.Add(Convert.ChangeType(value, _elementType, CultureInfo.InvariantCulture));
-            }
+            ((List<T>)Values).AddRange(values);
         }
 
         /// <summary>
@@ -80,7 +70,7 @@ namespace NationalInstruments.Tdms
         }
 
         /// <summary>
-        /// Gets <paramref name="count"/> values from <paramref name="startIndex"/> on, whichever appends they came from.
+        /// Gets <paramref name="count"/> values, of the element type, from <paramref name="startIndex"/> on, whichever appends they came from.
         /// </summary>
         /// <exception cref="ArgumentOutOfRangeException">The range does not lie within the values.</exception>
         public T[] GetData<T>(long startIndex, int count)
@@ -90,16 +80,7 @@ namespace NationalInstruments.Tdms
                 throw new ArgumentOutOfRangeException(nameof(startIndex), string.Format(CultureInfo.InvariantCulture,
                     "Cannot read {0} values from index {1} of channel '{2}' with {3} values.", count, startIndex, Name, Values.Count));
             }
-            if (Values is List<T> list)
-            {
-                return list.GetRange((int)startIndex, count).ToArray();
-            }
-            var result = new T[count];
-            for (int i = 0; i < count; i++)
-            {
-                result[i] = (T)Convert.ChangeType(Values[(int)startIndex + i], typeof(T), CultureInfo.InvariantCulture);
-            }
-            return result;
+            return ((List<T>)Values).GetRange((int)startIndex, count).ToArray();
         }
     }
 }

@@ -159,14 +159,10 @@ namespace NationalInstruments.Tdms
         }
 
         /// <summary>
-        /// Closes the file; with <see cref="TdmsFileOptions.AutoSave"/> unsaved changes are saved first, otherwise they are dropped.
+        /// Closes the file; unsaved changes are dropped.
         /// </summary>
         public void Dispose()
         {
-            if (!_disposed && _options.AutoSave && Access == TdmsFileAccess.ReadWrite && IsModified)
-            {
-                Save();
-            }
             _disposed = true;
         }
 

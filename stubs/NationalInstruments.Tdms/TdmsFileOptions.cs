@@ -7,29 +7,23 @@ namespace NationalInstruments.Tdms
     public sealed class TdmsFileOptions
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="TdmsFileOptions"/> class. The format, view, segment and byte order
-        /// arguments are accepted as given; the stand-in keeps its own single layout.
+        /// Initializes a new instance of the <see cref="TdmsFileOptions"/> class. Only the access is kept: the stand-in has one
+        /// layout of its own, and a file saves only when <see cref="TdmsFile.Save"/> is called.
         /// </summary>
         /// <param name="fileFormat">The file format version.</param>
         /// <param name="access">Whether the file is opened for reading only or for reading and writing.</param>
-        /// <param name="autoSave">Whether <see cref="TdmsFile.Dispose"/> saves unsaved changes.</param>
+        /// <param name="autoSave">Whether disposing saves unsaved changes (callers pass false).</param>
         /// <param name="allowViewMethods">Whether view methods are allowed.</param>
         /// <param name="allowCombineSegments">Whether appended data may be combined.</param>
         /// <param name="byteOrder">The byte order.</param>
         public TdmsFileOptions(TdmsFileFormat fileFormat, TdmsFileAccess access, bool autoSave, bool allowViewMethods, bool allowCombineSegments, TdmsByteOrder byteOrder)
         {
             Access = access;
-            AutoSave = autoSave;
         }
 
         /// <summary>
         /// Gets whether the file is opened for reading only or for reading and writing.
         /// </summary>
         public TdmsFileAccess Access { get; }
-
-        /// <summary>
-        /// Gets whether disposing a file opened for writing saves its unsaved changes.
-        /// </summary>
-        public bool AutoSave { get; }
     }
 }

@@ -36,11 +36,11 @@ namespace NationalInstruments.Tdms
         public object Value { get; }
 
         /// <summary>
-        /// Gets the value as <typeparamref name="T"/>, converting numbers and strings when the types differ.
+        /// Gets the value as <typeparamref name="T"/>, the CLR type of <see cref="DataType"/>.
         /// </summary>
         public T GetValue<T>()
         {
-            return Value is T value ? value : (T)Convert.ChangeType(Value, typeof(T), CultureInfo.InvariantCulture);
+            return (T)Value;
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace NationalInstruments
     /// <summary>
     /// Base of flag classes: each instance holds a bit set; <see cref="None"/> holds no bit.
     /// </summary>
-    public abstract class FlagsObject<T> : IEquatable<T>
+    public abstract class FlagsObject<T>
         where T : FlagsObject<T>
     {
         /// <summary>
@@ -27,12 +27,6 @@ namespace NationalInstruments
         /// Gets the bits of this value.
         /// </summary>
         public long Bits { get; }
-
-        public bool Equals(T other) => !ReferenceEquals(other, null) && other.Bits == Bits;
-
-        public override bool Equals(object obj) => Equals(obj as T);
-
-        public override int GetHashCode() => Bits.GetHashCode();
 
         private static T Create(long bits)
         {
