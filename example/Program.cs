@@ -14,6 +14,10 @@ namespace NationalInstruments.PatternBasedDigital.Example
     /// </summary>
     public static class Program
     {
+        /// <summary>
+        /// Runs "compile &lt;source&gt; &lt;pinmap&gt; &lt;out.digipat&gt;" or "decompile &lt;in.digipat&gt; &lt;out.digipatsrc&gt;".
+        /// </summary>
+        /// <returns>0 on success, 1 on an error, 2 on wrong arguments.</returns>
         public static int Main(string[] args)
         {
             bool compile = args.Length == 4 && args[0] == "compile";

@@ -66,24 +66,12 @@ pattern scanpat (CLK, SI, SO)
 }
 ";
 
-        private const string PinMap = @"<?xml version=""1.0"" encoding=""utf-8""?>
-<PinMap>
-  <Pins>
-    <DUTPin name=""CLK""/><DUTPin name=""DATA""/><DUTPin name=""A0""/><DUTPin name=""A1""/><DUTPin name=""A2""/><DUTPin name=""A3""/>
-    <DUTPin name=""SI""/><DUTPin name=""SO""/>
-  </Pins>
-  <PinGroups>
-    <PinGroup name=""ADDR""><PinReference pin=""A0""/><PinReference pin=""A1""/><PinReference pin=""A2""/><PinReference pin=""A3""/></PinGroup>
-  </PinGroups>
-</PinMap>
-";
-
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "BinaryPatternTests-" + Guid.NewGuid().ToString("N"));
 
         public BinaryPatternTests()
         {
             Directory.CreateDirectory(_folder);
-            File.WriteAllText(PathOf("pins.pinmap"), PinMap);
+            File.WriteAllText(PathOf("pins.pinmap"), CompilerTests.PinMapXml);
         }
 
         public void Dispose()

@@ -11,7 +11,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
 {
     public class CompilerTests
     {
-        private const string PinMapXml =
+        internal const string PinMapXml =
             "<PinMap><Pins><DUTPin name='CLK'/><DUTPin name='DATA'/><DUTPin name='A0'/><DUTPin name='A1'/><DUTPin name='A2'/>" +
             "<DUTPin name='A3'/><DUTPin name='SI'/><DUTPin name='SO'/><SystemPin name='VCC'/></Pins><PinGroups><PinGroup name='ADDR'>" +
             "<PinReference pin='A0'/><PinReference pin='A1'/><PinReference pin='A2'/><PinReference pin='A3'/></PinGroup></PinGroups></PinMap>";
@@ -80,7 +80,7 @@ loop_top:
 
             Assert.Equal(16, pattern.VectorCount);
             var vectors = Enumerable.Range(0, pattern.VectorCount).Select(v => string.Join(" | ",
-                pattern.GetVectorLabel(v), pattern.GetVectorCommandAsString(v), pattern.GetVectorTimeSet(v), States(pattern, v, -1, 0))).ToArray();
+                pattern.GetVectorLabel(v), pattern.GetVectorCommandAsString(v), pattern.GetVectorTimeSet(v), States(pattern, v, -1))).ToArray();
             Assert.Equal("start | repeat(10) | ts_fast | 1 0 0101 0 X", vectors[0]);
             Assert.Equal(" | match | ts_fast | 1 H 1010 0 X", vectors[1]);
             Assert.Equal(" | jump_if(!seqflag1, start) | ts_fast | 1 L HLHL 0 X", vectors[2]);
@@ -106,33 +106,33 @@ loop_top:
             Assert.Equal(new[] { PinState._1 }, pattern.GetPinItemPinStates(10, -1, 1, 1));
 
             Assert.Equal(4, pattern.GetVectorScanCount(11));
-            Assert.Equal("0101", string.Concat(Enumerable.Range(0, 4).Select(s => States(pattern, 11, s, 0).Split(' ')[3])));
-            Assert.Equal("LHLH", string.Concat(Enumerable.Range(0, 4).Select(s => States(pattern, 11, s, 0).Split(' ')[4])));
+            Assert.Equal("0101", string.Concat(Enumerable.Range(0, 4).Select(s => States(pattern, 11, s).Split(' ')[3])));
+            Assert.Equal("LHLH", string.Concat(Enumerable.Range(0, 4).Select(s => States(pattern, 11, s).Split(' ')[4])));
         }
 
         [Theory]
-        [InlineData("pattern p (CLK, ADDR:x)", "match, frob - 1 0000;", "Parse.UnknownOpcode", 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt ts_other 1 0000;", "Sema.InvalidTimeSetReference", 5)]
-        [InlineData("pattern p (CLK,\nNOPE)", "halt - 1 0000;", "Sema.PinItemNotFound", 4)]
-        [InlineData("pattern p (CLK, VCC)", "halt - 1 0;", "Sema.PinNotDutPin", 3)]
-        [InlineData("pattern p (CLK, ADDR:x)", "jump(nowhere) - 1 0000;\nhalt - 1 0000;", "Sema.UnresolvedCommandLabel", 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0Q00;", "Parse.UnexpectedToken", 6)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1;", "Sema.WrongNumberOfPinItemsInVector", 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1 000;", "Sema.InvalidPinStateFromModel", 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\ncall(p) - 1 0000;", "Sema.InvalidLastVectorOpcode", 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "start: keep_alive - 1 0000;", "Sema.LabelsNotAllowedInKeepAlivePattern", 5)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0000;", "Sema.InvalidOpcodeForKeepAlivePattern", 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive ts 1 0000;", "Sema.InvalidTimeSetKeepAlivePatternAllowsOnlyDash", 5)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nkeep_alive - 1 0H00;", "Sema.InvalidPinStateForKeepAlivePattern", 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive - 1 0000;\n- 1 0000;", "Sema.OnlyLastVectorInKeepAlivePatternCanHaveKeepAliveOpcode", 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\n- 1 0000;", "Sema.LastVectorInKeepAlivePatternMustHaveKeepAliveOpcode", 7)]
-        public void FromTextFile_InvalidSource_ThrowsCompileExceptionWithErrorCodeAndLine(string patternDeclaration, string vectors, string error, int line)
+        [InlineData("pattern p (CLK, ADDR:x)", "match, frob - 1 0000;", ParseError.UnknownOpcode, 5)]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt ts_other 1 0000;", SemaError.InvalidTimeSetReference, 5)]
+        [InlineData("pattern p (CLK,\nNOPE)", "halt - 1 0000;", SemaError.PinItemNotFound, 4)]
+        [InlineData("pattern p (CLK, VCC)", "halt - 1 0;", SemaError.PinNotDutPin, 3)]
+        [InlineData("pattern p (CLK, ADDR:x)", "jump(nowhere) - 1 0000;\nhalt - 1 0000;", SemaError.UnresolvedCommandLabel, 5)]
+        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0Q00;", ParseError.UnexpectedToken, 6)]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1;", SemaError.WrongNumberOfPinItemsInVector, 5)]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1 000;", SemaError.InvalidPinStateFromModel, 5)]
+        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\ncall(p) - 1 0000;", SemaError.InvalidLastVectorOpcode, 6)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "start: keep_alive - 1 0000;", SemaError.LabelsNotAllowedInKeepAlivePattern, 5)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0000;", SemaError.InvalidOpcodeForKeepAlivePattern, 6)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive ts 1 0000;", SemaError.InvalidTimeSetKeepAlivePatternAllowsOnlyDash, 5)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nkeep_alive - 1 0H00;", SemaError.InvalidPinStateForKeepAlivePattern, 6)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive - 1 0000;\n- 1 0000;", SemaError.OnlyLastVectorInKeepAlivePatternCanHaveKeepAliveOpcode, 6)]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\n- 1 0000;", SemaError.LastVectorInKeepAlivePatternMustHaveKeepAliveOpcode, 7)]
+        public void FromTextFile_InvalidSource_ThrowsCompileExceptionWithErrorCodeAndLine(string patternDeclaration, string vectors, Enum error, int line)
         {
             string source = "file_format_version 1.1;\ntimeset ts;\n" + patternDeclaration + "\n{\n" + vectors + "\n}\n";
 
             var exception = Assert.Throws<CompileException>(() => Compile(source));
 
-            Assert.Equal(ErrorCode(error), exception.ErrorCode);
+            Assert.Equal(Convert.ToInt32(error), exception.ErrorCode);
             Assert.StartsWith("Line " + line + ",", exception.Message);
         }
 
@@ -144,7 +144,7 @@ loop_top:
             Assert.True(pattern.IsKeepAlivePattern);
             Assert.Equal(2, pattern.VectorCount);
             Assert.IsType<KeepAlive>(pattern.GetVectorCommand(1));
-            Assert.Equal("- 1X0-", States(pattern, 1, -1, 0));
+            Assert.Equal("- 1X0-", States(pattern, 1, -1));
         }
 
         [Fact]
@@ -189,17 +189,17 @@ loop_top:
         }
 
         [Theory]
-        [InlineData(1, "frob", "Parse.UnknownOpcode")]
-        [InlineData(7, "halt", "Sema.InvalidOpcodePrecedingOpcode")]
-        [InlineData(1, "scan(2), match", "Sema.IncompatibleCombinedOpcodes")]
-        public void SetVectorCommandAsString_InvalidCommand_Throws(int vector, string command, string error)
+        [InlineData(1, "frob", ParseError.UnknownOpcode)]
+        [InlineData(7, "halt", SemaError.InvalidOpcodePrecedingOpcode)]
+        [InlineData(1, "scan(2), match", SemaError.IncompatibleCombinedOpcodes)]
+        public void SetVectorCommandAsString_InvalidCommand_Throws(int vector, string command, Enum error)
         {
             var pattern = Compile(ExampleSource);
             string before = pattern.GetVectorCommandAsString(vector);
 
             var exception = Assert.Throws<CompileException>(() => pattern.SetVectorCommandAsString(vector, command));
 
-            Assert.Equal(ErrorCode(error), exception.ErrorCode);
+            Assert.Equal(Convert.ToInt32(error), exception.ErrorCode);
             Assert.DoesNotContain("Line", exception.Message);
             Assert.Equal(before, pattern.GetVectorCommandAsString(vector));
         }
@@ -209,16 +209,10 @@ loop_top:
             Assert.Equal((int)error, Assert.Throws<CompileException>(action).ErrorCode);
         }
 
-        private static int ErrorCode(string error)
-        {
-            string[] parts = error.Split('.');
-            return parts[0] == "Parse" ? (int)Enum.Parse(typeof(ParseError), parts[1]) : (int)Enum.Parse(typeof(SemaError), parts[1]);
-        }
-
-        private static string States(IPattern pattern, int vector, int scanIndex, int edgeXIndex)
+        private static string States(IPattern pattern, int vector, int scanIndex)
         {
             return string.Join(" ", Enumerable.Range(0, pattern.PinItems.Count).Select(i =>
-                new string(pattern.GetPinItemPinStates(vector, scanIndex, i, edgeXIndex).Select(PinStateConverter.PinStateToChar).ToArray())));
+                new string(pattern.GetPinItemPinStates(vector, scanIndex, i, 0).Select(PinStateConverter.PinStateToChar).ToArray())));
         }
 
         private static PatternDefinition Compile(string source, string extension = ".digipatsrc")

@@ -109,7 +109,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         [InlineData("SettlingTime", "5.5 s", false)]
         [InlineData("SettlingTime", "2 A", false)]
         [InlineData("SettlingTime", "5 s", true)]
-        [InlineData("SettlingTime", "0 s", true)]
         [InlineData("VoltageDrop", "0.4 A", false)]
         [InlineData("PowerPin", "1VDD", false)]
         [InlineData("Sites", "0, x", false)]

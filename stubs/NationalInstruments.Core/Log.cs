@@ -3,8 +3,14 @@ using System.Diagnostics;
 
 namespace NationalInstruments.Core
 {
+    /// <summary>
+    /// Assertions of the program's own logic.
+    /// </summary>
     public static class Log
     {
+        /// <summary>
+        /// Records <paramref name="message"/> under <paramref name="id"/> when <paramref name="condition"/> is false.
+        /// </summary>
         public static void Assert(uint id, bool condition, string message)
         {
             if (!condition)
@@ -13,11 +19,17 @@ namespace NationalInstruments.Core
             }
         }
 
+        /// <summary>
+        /// Records <paramref name="message"/> when <paramref name="condition"/> is false.
+        /// </summary>
         public static void Assert(bool condition, string message)
         {
-            Assert(0, condition, message);
+            Assert(CommonMessage.Assert, condition, message);
         }
 
+        /// <summary>
+        /// Records <paramref name="message"/> under <paramref name="id"/> when <paramref name="value"/> is null.
+        /// </summary>
         public static void AssertIsNotNull(uint id, object value, string message)
         {
             Assert(id, value != null, message);

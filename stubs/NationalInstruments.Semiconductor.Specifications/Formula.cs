@@ -43,7 +43,6 @@ namespace NationalInstruments.Semiconductor.Specifications
                 {
                     _definition = value ?? string.Empty;
                     IsDirty = true;
-                    OnPropertyChanged(nameof(Definition));
                 }
             }
         }
@@ -95,27 +94,16 @@ namespace NationalInstruments.Semiconductor.Specifications
         public void Resolve()
         {
             UnitAwareNumericValue parsed = null;
-            string error = IsEmpty || UnitAwareNumericValue.TryParse(_definition, CultureInfo.InvariantCulture, out parsed)
+            _error = IsEmpty || UnitAwareNumericValue.TryParse(_definition, CultureInfo.InvariantCulture, out parsed)
                 ? null
                 : string.Format(CultureInfo.CurrentCulture, "'{0}' is not a number with an optional unit.", _definition);
             double value = parsed?.NumericValueInBaseUnits ?? double.NaN;
             IsDirty = false;
-            if (error != _error)
-            {
-                _error = error;
-                OnPropertyChanged(nameof(Error));
-            }
-
             if (!value.Equals(_value))
             {
                 _value = value;
-                OnPropertyChanged(nameof(Value));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
             }
-        }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

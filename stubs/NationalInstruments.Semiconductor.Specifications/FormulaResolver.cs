@@ -65,7 +65,6 @@ namespace NationalInstruments.Semiconductor.Specifications
                 _providers.Add(provider);
             }
 
-            provider.OwningFormulaResolver = this;
             if (refresh)
             {
                 Refresh();
@@ -77,11 +76,7 @@ namespace NationalInstruments.Semiconductor.Specifications
         /// </summary>
         public void RemoveFormulaProvider(IFormulaProvider provider, bool refresh)
         {
-            if (_providers.Remove(provider) && provider.OwningFormulaResolver == this)
-            {
-                provider.OwningFormulaResolver = null;
-            }
-
+            _providers.Remove(provider);
             if (refresh)
             {
                 Refresh();

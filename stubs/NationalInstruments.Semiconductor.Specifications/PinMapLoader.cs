@@ -67,27 +67,20 @@ namespace NationalInstruments.Semiconductor.Specifications
                 return group;
             }
 
-            Unique(path, Items(root, "RelayGroups", "RelayGroup"), x => Name(path, x, "name"));
-            var relayGroups = Items(root, "RelayGroups", "RelayGroup").Select(x =>
-            {
-                string name = Name(path, x, "name");
-                return new RelayGroup(name, Children(x, "RelayReference").Select(r =>
+            var relayGroups = Unique(path, Items(root, "RelayGroups", "RelayGroup"), x => Name(path, x, "name")).Select(x =>
+                new RelayGroup(x.Key, Children(x.Value, "RelayReference").Select(r =>
                 {
                     string relayName = Name(path, r, "relay");
                     Relay relay;
                     if (!relays.TryGetValue(relayName, out relay))
                     {
-                        throw Invalid(path, "relay group '" + name + "' references the unknown relay '" + relayName + "'");
+                        throw Invalid(path, "relay group '" + x.Key + "' references the unknown relay '" + relayName + "'");
                     }
 
                     return relay;
-                }).ToArray());
-            }).ToList();
+                }).ToArray())).ToList();
 
-            return new PinMap(
-                pins.Values,
-                Items(root, "PinGroups", "PinGroup").Select(x => ResolveGroup(Name(path, x, "name"), new HashSet<string>())).ToList(),
-                relayGroups);
+            return new PinMap(pins.Values, groupElements.Keys.Select(x => ResolveGroup(x, new HashSet<string>())).ToList(), relayGroups);
         }
 
         private static IEnumerable<XElement> Children(XElement parent, params string[] localNames)

@@ -10,7 +10,7 @@ namespace NationalInstruments.Semiconductor.Specifications
     /// <summary>
     /// Builds the plain XML the file writers write, and writes it to a stream that stays open.
     /// </summary>
-    public static class SpecificationsXml
+    internal static class SpecificationsXml
     {
         /// <summary>
         /// Returns an attribute, or null (nothing) when <paramref name="include"/> is false.

@@ -49,7 +49,7 @@ namespace NationalInstruments.Semiconductor.Specifications
         public double NumericValueInBaseUnits { get; }
 
         /// <summary>Gets the number in the units of <see cref="SIPrefix"/>.</summary>
-        public double ValueInPrefixedUnits { get; }
+        private double ValueInPrefixedUnits { get; }
 
         /// <summary>
         /// Gets the SI prefix that shows <paramref name="valueInBaseUnits"/> with 1 to 999 before the decimal point ("" for 0).

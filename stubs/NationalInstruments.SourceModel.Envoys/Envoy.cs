@@ -25,7 +25,7 @@ namespace NationalInstruments.SourceModel.Envoys
         public Envoy(string name, Element referenceElement, ICompositionHost host = null)
         {
             Name = new QualifiedName(name);
-            Host = host ?? referenceElement?.Host;
+            Host = host;
             ReferenceElement = referenceElement;
             _services.Add(new ReferencedFileService(this));
             referenceElement?.AttachToEnvoy(this);

@@ -125,12 +125,6 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public UserSetting(Project project)
         {
-            Project = project;
         }
-
-        /// <summary>
-        /// Gets the project the setting belongs to, or null.
-        /// </summary>
-        public Project Project { get; }
     }
 }

@@ -16,7 +16,6 @@ namespace NationalInstruments.SourceModel
     public abstract class Element
     {
         private OwnerComponentCollection _components;
-        private ICompositionHost _host;
         private TransactionManager _transactionManager;
         private ITransactionRecruiter _transactionRecruiter;
         private bool _attached;
@@ -37,9 +36,9 @@ namespace NationalInstruments.SourceModel
         public virtual XName XmlElementName => XName.Get(GetType().Name);
 
         /// <summary>
-        /// Gets the composition host given at creation, or the owner's.
+        /// Gets the composition host given at creation, or null.
         /// </summary>
-        public ICompositionHost Host => _host ?? Owner?.Host;
+        public ICompositionHost Host { get; private set; }
 
         /// <summary>
         /// Gets the envoy that references this element, or null.
@@ -98,7 +97,7 @@ namespace NationalInstruments.SourceModel
         /// </summary>
         protected virtual void Init(IElementCreateInfo info)
         {
-            _host = info?.Host;
+            Host = info?.Host;
         }
 
         /// <summary>

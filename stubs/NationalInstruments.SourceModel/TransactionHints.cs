@@ -9,10 +9,9 @@ namespace NationalInstruments.SourceModel
         /// <summary>
         /// The change affects the meaning of the document (not only its look).
         /// </summary>
-        public static readonly TransactionHints Semantic = new TransactionHints(1);
+        public static readonly TransactionHints Semantic = new TransactionHints();
 
-        private TransactionHints(long bits)
-            : base(bits)
+        private TransactionHints()
         {
         }
     }

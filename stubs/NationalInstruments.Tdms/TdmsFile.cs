@@ -213,15 +213,15 @@ namespace NationalInstruments.Tdms
                     }
                     _name = reader.ReadString();
                     ReadProperties(reader, _properties);
-                    for (int g = ReadCount(reader); g > 0; g--)
+                    for (int g = reader.ReadInt32(); g > 0; g--)
                     {
                         var group = new TdmsChannelGroup(this, reader.ReadString());
                         ReadProperties(reader, group.Properties);
-                        for (int c = ReadCount(reader); c > 0; c--)
+                        for (int c = reader.ReadInt32(); c > 0; c--)
                         {
                             string name = reader.ReadString();
-                            var channel = new TdmsChannel(this, name, (TdmsDataType)ReadDataType(reader, typeof(TdmsDataType)));
-                            for (int v = ReadCount(reader); v > 0; v--)
+                            var channel = new TdmsChannel(this, name, (TdmsDataType)reader.ReadByte());
+                            for (int v = reader.ReadInt32(); v > 0; v--)
                             {
                                 channel.Values.Add(ReadValue(reader, (int)channel.DataType));
                             }
@@ -254,10 +254,10 @@ namespace NationalInstruments.Tdms
 
         private static void ReadProperties(BinaryReader reader, List<TdmsProperty> properties)
         {
-            for (int p = ReadCount(reader); p > 0; p--)
+            for (int p = reader.ReadInt32(); p > 0; p--)
             {
                 string name = reader.ReadString();
-                int dataType = ReadDataType(reader, typeof(TdmsPropertyDataType));
+                int dataType = reader.ReadByte();
                 properties.Add(new TdmsProperty(name, (TdmsPropertyDataType)dataType, ReadValue(reader, dataType)));
             }
         }
@@ -286,26 +286,6 @@ namespace NationalInstruments.Tdms
                 case 6: return reader.ReadBoolean();
                 default: return reader.ReadString();
             }
-        }
-
-        private static int ReadDataType(BinaryReader reader, Type enumType)
-        {
-            int dataType = reader.ReadByte();
-            if (!Enum.IsDefined(enumType, dataType))
-            {
-                throw new FormatException("Unknown data type " + dataType + ".");
-            }
-            return dataType;
-        }
-
-        private static int ReadCount(BinaryReader reader)
-        {
-            int count = reader.ReadInt32();
-            if (count < 0 || count > reader.BaseStream.Length - reader.BaseStream.Position)
-            {
-                throw new FormatException("Invalid count " + count + ".");
-            }
-            return count;
         }
     }
 }

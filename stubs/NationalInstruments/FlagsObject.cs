@@ -1,11 +1,11 @@
-// Stand-in for the host's root helpers (NationalInstruments.FlagsObject<T>): a class-based set of flags with a shared None value.
+// Stand-in for the host's root helpers (NationalInstruments.FlagsObject<T>): the base of flag classes, with a shared None value
+// (the values are tokens: the stand-in host combines and reads no flags).
 using System;
-using System.Reflection;
 
 namespace NationalInstruments
 {
     /// <summary>
-    /// Base of flag classes: each instance holds a bit set; <see cref="None"/> holds no bit.
+    /// Base of flag classes: each instance is one flag value; <see cref="None"/> is the value without any flag.
     /// </summary>
     public abstract class FlagsObject<T>
         where T : FlagsObject<T>
@@ -13,24 +13,6 @@ namespace NationalInstruments
         /// <summary>
         /// The value without any flag.
         /// </summary>
-        public static readonly T None = Create(0);
-
-        /// <summary>
-        /// Initializes a flag value with the given bits.
-        /// </summary>
-        protected FlagsObject(long bits)
-        {
-            Bits = bits;
-        }
-
-        /// <summary>
-        /// Gets the bits of this value.
-        /// </summary>
-        public long Bits { get; }
-
-        private static T Create(long bits)
-        {
-            return (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { bits }, null);
-        }
+        public static readonly T None = (T)Activator.CreateInstance(typeof(T), true);
     }
 }

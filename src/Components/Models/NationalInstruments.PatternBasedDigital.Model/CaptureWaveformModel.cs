@@ -18,9 +18,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>The new instance.</returns>
         public static CaptureWaveformModel Create(IElementCreateInfo elementCreateInfo)
         {
-            var model = elementCreateInfo.Host == null
-                ? new CaptureWaveformModel()
-                : elementCreateInfo.Host.CreateInstance<CaptureWaveformModel>();
+            var model = new CaptureWaveformModel();
             model.Init(elementCreateInfo);
             return model;
         }

@@ -8,6 +8,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// The XML namespace of the source waveform definition and of the other Pattern Based Digital elements.
         /// </summary>
-        public const string SourceNamespace = "http://www.ni.com/PatternBasedDigital";
+        public const string SourceNamespace = PatternBasedDigitalNamespaceSchema.ParsableNamespaceName;
     }
 }

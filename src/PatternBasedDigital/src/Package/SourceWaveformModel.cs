@@ -19,9 +19,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>The new instance.</returns>
         public static SourceWaveformModel Create(IElementCreateInfo elementCreateInfo)
         {
-            var model = elementCreateInfo.Host == null
-                ? new SourceWaveformModel()
-                : elementCreateInfo.Host.CreateInstance<SourceWaveformModel>();
+            var model = new SourceWaveformModel();
             model.Init(elementCreateInfo);
             return model;
         }

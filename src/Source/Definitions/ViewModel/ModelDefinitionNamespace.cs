@@ -8,6 +8,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// The namespace of the pattern based digital model definitions.
         /// </summary>
-        public const string PatternBasedDigital = "http://www.ni.com/PatternBasedDigital";
+        public const string PatternBasedDigital = PatternBasedDigitalNamespaceSchema.ParsableNamespaceName;
     }
 }

@@ -8,6 +8,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.Definitions
         /// <summary>
         /// The XML namespace of the pattern based digital elements.
         /// </summary>
-        public const string Namespace = "http://www.ni.com/PatternBasedDigital";
+        public const string Namespace = PatternBasedDigitalNamespaceSchema.ParsableNamespaceName;
     }
 }

@@ -8,6 +8,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// The XML namespace the pattern based digital elements belong to.
         /// </summary>
-        public const string Element = "http://www.ni.com/PatternBasedDigital";
+        public const string Element = PatternBasedDigitalNamespaceSchema.ParsableNamespaceName;
     }
 }
