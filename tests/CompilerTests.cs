@@ -111,29 +111,29 @@ loop_top:
         }
 
         [Theory]
-        [InlineData("pattern p (CLK, ADDR:x)", "match, frob - 1 0000;", ParseError.UnknownOpcode, 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt ts_other 1 0000;", SemaError.InvalidTimeSetReference, 5)]
-        [InlineData("pattern p (CLK,\nNOPE)", "halt - 1 0000;", SemaError.PinItemNotFound, 4)]
-        [InlineData("pattern p (CLK, VCC)", "halt - 1 0;", SemaError.PinNotDutPin, 3)]
-        [InlineData("pattern p (CLK, ADDR:x)", "jump(nowhere) - 1 0000;\nhalt - 1 0000;", SemaError.UnresolvedCommandLabel, 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0Q00;", ParseError.UnexpectedToken, 6)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1;", SemaError.WrongNumberOfPinItemsInVector, 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1 000;", SemaError.InvalidPinStateFromModel, 5)]
-        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\ncall(p) - 1 0000;", SemaError.InvalidLastVectorOpcode, 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "start: keep_alive - 1 0000;", SemaError.LabelsNotAllowedInKeepAlivePattern, 5)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0000;", SemaError.InvalidOpcodeForKeepAlivePattern, 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive ts 1 0000;", SemaError.InvalidTimeSetKeepAlivePatternAllowsOnlyDash, 5)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nkeep_alive - 1 0H00;", SemaError.InvalidPinStateForKeepAlivePattern, 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive - 1 0000;\n- 1 0000;", SemaError.OnlyLastVectorInKeepAlivePatternCanHaveKeepAliveOpcode, 6)]
-        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\n- 1 0000;", SemaError.LastVectorInKeepAlivePatternMustHaveKeepAliveOpcode, 7)]
-        public void FromTextFile_InvalidSource_ThrowsCompileExceptionWithErrorCodeAndLine(string patternDeclaration, string vectors, Enum error, int line)
+        [InlineData("pattern p (CLK, ADDR:x)", "match, frob - 1 0000;", ParseError.UnknownOpcode, "5, column 8")]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt ts_other 1 0000;", SemaError.InvalidTimeSetReference, "5, column 6")]
+        [InlineData("pattern p (CLK,\nNOPE)", "halt - 1 0000;", SemaError.PinItemNotFound, "4, column 1")]
+        [InlineData("pattern p (CLK, VCC)", "halt - 1 0;", SemaError.PinNotDutPin, "3, column 17")]
+        [InlineData("pattern p (CLK, ADDR:x)", "jump(nowhere) - 1 0000;\nhalt - 1 0000;", SemaError.UnresolvedCommandLabel, "5, column 6")]
+        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0Q00;", ParseError.UnexpectedToken, "6, column 10")]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1;", SemaError.WrongNumberOfPinItemsInVector, "5, column 9")]
+        [InlineData("pattern p (CLK, ADDR:x)", "halt - 1 000;", SemaError.InvalidPinStateFromModel, "5, column 10")]
+        [InlineData("pattern p (CLK, ADDR:x)", "- 1 0000;\ncall(p) - 1 0000;", SemaError.InvalidLastVectorOpcode, "6, column 1")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "start: keep_alive - 1 0000;", SemaError.LabelsNotAllowedInKeepAlivePattern, "5, column 1")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nhalt - 1 0000;", SemaError.InvalidOpcodeForKeepAlivePattern, "6, column 1")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive ts 1 0000;", SemaError.InvalidTimeSetKeepAlivePatternAllowsOnlyDash, "5, column 12")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\nkeep_alive - 1 0H00;", SemaError.InvalidPinStateForKeepAlivePattern, "6, column 16")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "keep_alive - 1 0000;\n- 1 0000;", SemaError.OnlyLastVectorInKeepAlivePatternCanHaveKeepAliveOpcode, "6, column 1")]
+        [InlineData("keep_alive_pattern p (CLK, ADDR:x)", "- 1 0000;\n- 1 0000;", SemaError.LastVectorInKeepAlivePatternMustHaveKeepAliveOpcode, "7, column 1")]
+        public void FromTextFile_InvalidSource_ThrowsCompileExceptionWithErrorCodeAndLocation(string patternDeclaration, string vectors, Enum error, string location)
         {
             string source = "file_format_version 1.1;\ntimeset ts;\n" + patternDeclaration + "\n{\n" + vectors + "\n}\n";
 
             var exception = Assert.Throws<CompileException>(() => Compile(source));
 
             Assert.Equal(Convert.ToInt32(error), exception.ErrorCode);
-            Assert.StartsWith("Line " + line + ",", exception.Message);
+            Assert.StartsWith("Line " + location + ":", exception.Message);
         }
 
         [Fact]

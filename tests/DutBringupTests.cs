@@ -37,6 +37,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             model.RelayConfigurationModel.RelayConfigurationName = "ConnectAll";
             model.RelayConfigurationModel.RelayConfigurationDelay = Value("10 ms");
             continuity.ApertureTime = Value("20 µs");
+            var tooLong = Assert.Throws<ModelInputValidationException>(() => continuity.SettlingTime = Value("6 s"));
+            Assert.Equal("The settling time 6 s exceeds the maximum settling time of 5 s.", tooLong.Message);
             continuity.SettlingTime = Value("1 ms");
             vdd = continuity.AddNewItem();
             dropped = continuity.AddNewItem();
@@ -106,7 +108,6 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
         [InlineData("ApertureTime", "0 s", false)]
         [InlineData("ApertureTime", "5 mV", false)]
         [InlineData("SettlingTime", "-1 µs", false)]
-        [InlineData("SettlingTime", "5.5 s", false)]
         [InlineData("SettlingTime", "2 A", false)]
         [InlineData("SettlingTime", "5 s", true)]
         [InlineData("VoltageDrop", "0.4 A", false)]

@@ -30,8 +30,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             Assert.Throws<ModelInputValidationException>(() => x.PinItems = "pin0, 1pin");
             Assert.Equal("pin0, Pins_1", x.PinItems);
             y.ShmooType = ShmooType.Period;
-            y.Stop = Value("40 ns");
-            y.NumberOfSteps = 2;
+            y.Stop = Value("45 ns");
+            y.NumberOfSteps = 3;
             shmoo.ShmooPlotMode = ShmooPlotMode.ProgressiveResolution;
             shmoo.HighFailThreshold = 10;
             shmoo.SettlingTime = Value("2 ms");
@@ -40,11 +40,11 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             var results = ShmooResults.Create(ElementCreateInfo.ForNew);
             Assert.True(results.InitializeForNewShmoo(shmoo, "Vih", "Period", 3, new[] { 0, 2 }, "pat"));
             Assert.Equal(new[] { 1, 1.25, 1.5, 1.75, 2 }, results.XAxisPoints);
-            Assert.Equal(new[] { 0, 20e-9, 40e-9 }, results.YAxisPoints);
+            Assert.Equal(new[] { 0, 15e-9, 30e-9, 45e-9 }, results.YAxisPoints.Select(p => Math.Round(p, 12)));
             Assert.Equal("Vih (V), step size: 250 mV", results.XAxisLabel);
-            Assert.Equal("Period (ns), step size: 20 ns", results.YAxisLabel);
+            Assert.Equal("Period (ns), step size: 15 ns", results.YAxisLabel);
             Assert.Equal("1.25 V", results.XAxisData.GetDisplayValueOfPoint(1));
-            Assert.Equal("Period: 20 ns", results.YAxisData.GetSimpleLabeledDisplayValueOfPoint(1));
+            Assert.Equal("Period: 30 ns", results.YAxisData.GetSimpleLabeledDisplayValueOfPoint(2));
             Assert.Equal((3, true, false), (results.NumSitesWhenRun, results.HasResultsForSite(2), results.HasResultsForSite(1)));
 
             results.SetFailureInfo(2, 4, 2, 7, 123);

@@ -144,11 +144,17 @@ namespace NationalInstruments.Semiconductor.Specifications
         }
 
         /// <summary>
-        /// Formats the value with a standard numeric format string (null: round-trip) for the number in prefixed units.
+        /// Formats the value with a standard numeric format string for the number in prefixed units;
+        /// null gives the number as a person writes it (15 digits) where that parses back to the same value, else round-trip.
         /// </summary>
         public string ToString(string format, IFormatProvider provider)
         {
-            string number = ValueInPrefixedUnits.ToString(format ?? "R", provider);
+            string number = ValueInPrefixedUnits.ToString(format ?? "G15", provider);
+            if (format == null && Scale(double.Parse(number, provider), Exponents[IndexOfPrefix(SIPrefix)]) != NumericValueInBaseUnits)
+            {
+                number = ValueInPrefixedUnits.ToString("R", provider);
+            }
+
             string unit = SIPrefix + BaseUnit;
             return unit.Length == 0 ? number : number + " " + unit;
         }

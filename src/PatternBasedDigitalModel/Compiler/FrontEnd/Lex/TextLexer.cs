@@ -288,7 +288,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
         /// <returns>The next lexing token.</returns>
         public Token Lex()
         {
-            Token token = new Token(_sourceReader.CurLine, _sourceReader.CurCol);
+            // A pending delimiter has already been read, so it stands one column before the reader.
+            Token token = new Token(_sourceReader.CurLine, _curCharIsDelimiter ? _sourceReader.CurCol - 1 : _sourceReader.CurCol);
             bool tokenFound = false;
             _tokenBuilder.Clear();
             while (!tokenFound)
