@@ -69,8 +69,12 @@ start:
             var expected = new[,] { { PinState._0, PinState.H }, { PinState._0, PinState.H }, { PinState._1, PinState.H }, { PinState._1, PinState.L }, { PinState.L, PinState.X } };
             var actual = new[,] { { PinState.L, PinState.L }, { PinState.L, PinState.H }, { PinState.H, PinState.L }, { PinState.H, PinState.H }, { PinState.H, PinState.L } };
             var result = BurstResult.Create(new ElementCreateInfo(_host));
-            result.UpdateWithNewHRAMResults(new[] { _pattern }, false, false, records, expected, actual, new[] { "A", "B" },
-                new Dictionary<string, long> { { "A", 1 }, { "B", 3 } }, new HashSet<string> { "A" }, DateTime.Now);
+            var masked = new HashSet<string> { "A" };
+            for (int read = 0; read < 2; read++) // the host may read HRAM again, handing on the same masked pins
+            {
+                result.UpdateWithNewHRAMResults(new[] { _pattern }, false, false, records, expected, actual, new[] { "A", "B" },
+                    new Dictionary<string, long> { { "A", 1 }, { "B", 3 } }, masked, DateTime.Now);
+            }
             return result;
         }
 

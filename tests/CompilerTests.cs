@@ -57,6 +57,7 @@ loop_top:
     source_d_replace(0, H)       ts_fast   1 0 0000 0 X;
     exit_loop_if(failed, start)  -         1 0 0000 0 X;
     halt                         -         1 0 0000 0 X;
+    // comment line after the last vector
 }
 ";
 

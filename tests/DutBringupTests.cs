@@ -65,6 +65,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             Assert.Equal(new[] { io, vdd }, continuity.ContinuityItems);
             Assert.Equal(new[] { 0, 2 }, io.Sites);
             Assert.Equal("System", vdd.SitesAsString);
+            vdd.SitesAsString = vdd.SitesAsString;
             Assert.Equal(5e-6, vdd.CurrentLevel.Value, 12);
             Assert.Equal(new[] { third, first }, sequence.PowerSequenceItems);
             Assert.Equal(0.002, first.PostSourceDelay.Value, 12);

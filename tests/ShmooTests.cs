@@ -21,8 +21,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Tests
             var x = shmoo.XAxis;
             var y = shmoo.YAxis;
             x.ShmooType = ShmooType.Vih;
-            x.Start = Value("1 V");
-            x.Stop = Value("2 V");
+            ShmooAxisSetup.StartPropertySymbol.SetValue(x, Value("1 V"));
+            ShmooAxisSetup.StopPropertySymbol.SetValue(x, Value("2 V"));
             x.NumberOfSteps = 4;
             x.TimeSets = "ts1";
             x.PinItems = "pin0, Pins_1";

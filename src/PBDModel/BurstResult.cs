@@ -1227,7 +1227,7 @@ public class BurstResult : Content, IPatternTransactional
         }
         _patternsWithResultMergeStillPendingByPatternName.AddRange(_patternInfoFromPatternName);
 
-        _maskedPinNames = maskedPinNames;
+        _maskedPinNames = new HashSet<string>(maskedPinNames);
 
         var hramResultPatternDefinitionsByPatternName = new Dictionary<string, LoadedPatternInfo>();
         PatternDefinition firstMatchingPattern = null;

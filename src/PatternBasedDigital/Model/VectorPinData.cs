@@ -295,7 +295,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 int effectiveEdgeMultiplierForInsert = 1;
                 if (baseInitialPinStatesToSetOnPreviousVector && vectorIndex > 0)
                 {
-                    effectiveEdgeMultiplierForInsert = GetEffectiveEdgeMultiplierAtVectorAndPin(vectorIndex - 1, pinIndex);
+                    effectiveEdgeMultiplierForInsert = Math.Min(GetEffectiveEdgeMultiplierAtVectorAndPin(vectorIndex - 1, pinIndex), displayEdgeMultiplier);
                 }
                 for (int i = 0; i < count; i++)
                 {

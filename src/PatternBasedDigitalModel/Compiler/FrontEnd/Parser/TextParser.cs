@@ -306,14 +306,24 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser
         /// </exception>
         private void ParseVectorStatement()
         {
-            SemanticAnalyzer.HandleVectorBegin(_currentToken.Location);
+            SourceLocation vectorLocation = _currentToken.Location;
 
             // Process any comments that exist between vector rows.
+            var comments = new List<Token>();
             while (_currentToken.Is(TokenKind.Comment))
             {
-                SemanticAnalyzer.HandleVectorComment(_currentToken);
+                comments.Add(_currentToken);
                 ConsumeToken();
             }
+
+            // Comments after the last vector row belong to no vector.
+            if (_currentToken.Is(TokenKind.SymbolRightBrace))
+            {
+                return;
+            }
+
+            SemanticAnalyzer.HandleVectorBegin(vectorLocation);
+            comments.ForEach(SemanticAnalyzer.HandleVectorComment);
 
             if (_currentToken.Is(TokenKind.Identifier) && PeekNextToken().Is(TokenKind.SymbolColon))
             {

@@ -692,7 +692,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                             if (reason == TransactionItemCallbackReason.UndoLastChange)
                                 DeleteVectors(vectorIndex, count);
                             else if (reason == TransactionItemCallbackReason.RedoLastChange)
-                                InsertNewVectors(vectorIndex, count);
+                                InsertNewVectors(vectorIndex, count, baseInitialPinStatesAndDisplayEdgeMultiplierOnPreviousVector);
                         }
                     });
 

@@ -146,7 +146,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 var originalSitesAsString = Configuration.Site;
 
                 Configuration.Site = string.IsNullOrEmpty(value) || SiteSpecifiesDefaultSites(value)
-                    ? String.Empty : value;
+                    ? String.Empty : value == SystemPinKeyword ? "-1" : value;
 
                 if (Configuration.Site != originalSitesAsString)
                 {

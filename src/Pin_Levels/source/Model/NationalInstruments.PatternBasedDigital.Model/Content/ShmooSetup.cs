@@ -34,6 +34,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         readonly Dictionary<ShmooType, ShmooTypeCategoryInfo> _shmooTypeToCategoryInfo;
         UnitAwareNumericValue _startValueForLoading;
         UnitAwareNumericValue _stopValueForLoading;
+        bool _isParsing;
         int _numberOfSteps = DefaultNumberOfSteps;
         string _timeSets = string.Empty;
         string _pinItems = string.Empty;
@@ -125,6 +126,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
             if (info.ForParse)
             {
+                _isParsing = true;
                 // When the Shmoo Type is Spec or Vf, the specified start and stop values need
                 // to be displayed in the UI as a ratio of percentages.  In the example below, the start and stop values
                 // are converted to percentages before they are saved and the ShmooType is not specified until further
@@ -151,6 +153,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             {
                 ShmooTypeCategoryInfo.Stop = _stopValueForLoading;
             }
+            _isParsing = false;
         }
 
         /// <summary>
@@ -271,8 +274,15 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 // to load the serialized value.  The ShmooTypeCategoryInfo.Start conversions
                 // are dependent on the ShmooTypeCategoryInfo.ShmooType, which will be deserialized
                 // after the Start but before regular post parse fixups.
-                // The values are buffered until the post parse fixup is done.
-                element._startValueForLoading = (UnitAwareNumericValue)value;
+                // While parsing, the values are buffered until the post parse fixup is done.
+                if (element._isParsing)
+                {
+                    element._startValueForLoading = (UnitAwareNumericValue)value;
+                }
+                else
+                {
+                    element.Start = (UnitAwareNumericValue)value;
+                }
             },
             UnitAwareNumericPropertySerializer,
             null);
@@ -286,8 +296,15 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 // to load the serialized value.  The ShmooTypeCategoryInfo.Stop conversions
                 // are dependent on the ShmooTypeCategoryInfo.ShmooType, which will be deserialized
                 // after the Stop but before regular post parse fixups.
-                // The values are buffered until the post parse fixup is done.
-                element._stopValueForLoading = (UnitAwareNumericValue)value;
+                // While parsing, the values are buffered until the post parse fixup is done.
+                if (element._isParsing)
+                {
+                    element._stopValueForLoading = (UnitAwareNumericValue)value;
+                }
+                else
+                {
+                    element.Stop = (UnitAwareNumericValue)value;
+                }
             },
             UnitAwareNumericPropertySerializer,
             null);

@@ -127,7 +127,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd
         protected CompileException(SerializationInfo info,
             StreamingContext context) : base(info, context)
         {
-            ErrorCode = (int)ParseError.None;
+            ErrorCode = info.GetInt32("ErrorCode");
         }
 
         /// <summary>
