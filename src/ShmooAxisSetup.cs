@@ -1,154 +1,507 @@
-using NationalInstruments.PatternBasedDigital.Model.Resources;
-using NationalInstruments.Semiconductor.Specifications;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Xml.Linq;
+using NationalInstruments.DynamicProperties;
+using NationalInstruments.PatternBasedDigital.Model.Resources;
+using NationalInstruments.Semiconductor.Specifications;
+using NationalInstruments.SourceModel;
+using NationalInstruments.SourceModel.Persistence;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
     /// <summary>
-    /// This class is the representation of an axis.
+    /// Class defining an axis setup.
     /// </summary>
-    public class AxisData
+    public class ShmooAxisSetup : Content
     {
-        /// <summary>
-        /// Creates a default axis with name = string.empty, points = empty list, displaySiPrefix = string.empty
-        /// </summary>
-        public AxisData() : this(string.Empty, new List<double>(), 1, string.Empty, string.Empty, null, null, true)
-        {
-        }
+        private const string ElementName = "ShmooAxisSetup";
 
         /// <summary>
-        /// Constructs an inspection axis.
+        /// Namespace that all Shmoo Axis Setup xml elements will belong to.
         /// </summary>
-        /// <param name="variableName">Spec variable name. </param>
-        /// <param name="points">Points on the axis.</param>
-        /// <param name="displaySIPrefixScalingValue">Display scaling value when SI prefix is applied.</param>
-        /// <param name="siPrefix">SI prefix applied to points.</param>
-        /// <param name="baseUnit">Units of the points.</param>
-        /// <param name="valueDisplayPrecision">Number of digits after the decimal point to display.</param>
-        /// <param name="valueDisplayFormat">Standard format string for the actual value displayed.</param>
-        /// <param name="enabled">Whether the axis is enabled or not.</param>
-        public AxisData(string variableName, IReadOnlyList<double> points, double displaySIPrefixScalingValue, string siPrefix, string baseUnit, int? valueDisplayPrecision, string valueDisplayFormat, bool enabled)
+        public const string NamespaceName = "http://www.ni.com/PatternBasedDigital";
+
+        /// <inheritdoc/>
+        public override XName XmlElementName
         {
-            Label = variableName;
-            if (!string.IsNullOrEmpty(siPrefix) || !String.IsNullOrEmpty(baseUnit))
+            get { return XName.Get(ElementName, NamespaceName); }
+        }
+
+        string _name = string.Empty;
+        ShmooType _shmooType;
+        string _specVariable = string.Empty;
+        readonly Dictionary<ShmooType, ShmooTypeCategoryInfo> _shmooTypeToCategoryInfo;
+        UnitAwareNumericValue _startValueForLoading;
+        UnitAwareNumericValue _stopValueForLoading;
+        bool _isParsing;
+        int _numberOfSteps = DefaultNumberOfSteps;
+        string _timeSets = string.Empty;
+        string _pinItems = string.Empty;
+
+        private const int DefaultNumberOfSteps = 100;
+
+        /// <summary>
+        ///  Constructor for Shmoo axis setup
+        /// </summary>
+        public ShmooAxisSetup()
+        {
+            _shmooTypeToCategoryInfo = new Dictionary<ShmooType, ShmooTypeCategoryInfo>();
+            var vInfo = new ShmooTypeCategoryInfo("V", "0 V", "6 V", 6, null);
+            var vfInfo = new ShmooTypeCategoryInfo("V", "0 V", "6 V", null, "G6");
+            var ifInfo = new ShmooTypeCategoryInfo("A", "0 uA", "128 uA", null, "G6");
+            var secInfo = new ShmooTypeCategoryInfo("s", "0 ns", "50 ns", 12, null);
+            var singleNumberInfo = new ShmooTypeCategoryInfo(null, "0", "1", null, "G8");
+            var noneInfo = new ShmooTypeCategoryInfo(null, "0", "0", null, null);
+
+            foreach (ShmooType type in Enum.GetValues(typeof(ShmooType)))
             {
-                Label += " (" + siPrefix + baseUnit + ")";
+                switch (type)
+                {
+                    case ShmooType.None:
+                        _shmooTypeToCategoryInfo.Add(type, noneInfo);
+                        break;
+                    case ShmooType.Vih:
+                    case ShmooType.Vil:
+                    case ShmooType.Voh:
+                    case ShmooType.Vol:
+                    case ShmooType.Vterm:
+                        _shmooTypeToCategoryInfo.Add(type, vInfo);
+                        break;
+                    case ShmooType.Vf:
+                        _shmooTypeToCategoryInfo.Add(type, vfInfo);
+                        break;
+                    case ShmooType.If:
+                        _shmooTypeToCategoryInfo.Add(type, ifInfo);
+                        break;
+                    case ShmooType.Period:
+                    case ShmooType.DriveOn:
+                    case ShmooType.DriveData:
+                    case ShmooType.DriveReturn:
+                    case ShmooType.DriveData2:
+                    case ShmooType.DriveReturn2:
+                    case ShmooType.DriveOff:
+                    case ShmooType.CompareStrobe:
+                    case ShmooType.CompareStrobe2:
+                        _shmooTypeToCategoryInfo.Add(type, secInfo);
+                        break;
+                    case ShmooType.Spec:
+                        _shmooTypeToCategoryInfo.Add(type, singleNumberInfo);
+                        break;
+                    default:
+                        throw new InvalidOperationException();
+                }
             }
-            SimpleLabel = variableName;
-            Points = points;
-            DisplaySIPrefixScalingValue = displaySIPrefixScalingValue;
-            SIPrefix = siPrefix;
-            BaseUnit = baseUnit;
-            ValueDisplayPrecision = valueDisplayPrecision;
-            ValueDisplayFormat = valueDisplayFormat;
-            Enabled = enabled;
         }
 
         /// <summary>
-        /// Constructor for making an inspection axis that also includes step size in the label
+        /// Helper method to get the ShmooTypeCategoryInfo based on the current ShmooType.
         /// </summary>
-        /// <param name="variableName">Spec variable name. </param>
-        /// <param name="points">Points on the axis.</param>
-        /// <param name="displaySIPrefixScalingValue">Display scaling value when SI prefix is applied.</param>
-        /// <param name="siPrefix">SI prefix applied to points.</param>
-        /// <param name="baseUnit">Units of the points.</param>
-        /// <param name="valueDisplayPrecision">Number of digits after the decimal point to display.</param>
-        /// <param name="valueDisplayFormat">Standard format string for the actual value displayed.</param>
-        /// <param name="enabled">Whether the axis is enabled or not.</param>
-        /// <param name="stepSize">Difference between endpoints divided by distance traversed</param>
-        public AxisData(string variableName, IReadOnlyList<double> points, double displaySIPrefixScalingValue, string siPrefix, string baseUnit, int? valueDisplayPrecision, string valueDisplayFormat, bool enabled, double stepSize)
-            : this(variableName, points, displaySIPrefixScalingValue, siPrefix, baseUnit, valueDisplayPrecision, valueDisplayFormat, enabled)
+        ShmooTypeCategoryInfo ShmooTypeCategoryInfo
         {
-            if (!string.IsNullOrEmpty(Label))
+            get
             {
-                Label += ", ";
+                return _shmooTypeToCategoryInfo[_shmooType];
             }
-
-            if (valueDisplayPrecision != null)
-            {
-                stepSize = Math.Round(stepSize, valueDisplayPrecision.Value);
-            }
-
-            var stepSizeUnitAware = new UnitAwareNumericValue(stepSize, BaseUnit, UnitAwareNumericValue.GetBestFitSIPrefix(stepSize), true);
-            Label += string.Format(CultureInfo.CurrentCulture, LocalizedStrings.ShmooStepSizeLabel, stepSizeUnitAware.ToString(valueDisplayFormat, CultureInfo.CurrentCulture));
         }
 
         /// <summary>
-        /// Returns the display value of the point at the given index
+        /// Create a ShmooAxisSetup
         /// </summary>
-        /// <param name="index">index of the point</param>
-        /// <returns>the display value of the point at the given index</returns>
-        public string GetDisplayValueOfPoint(int index)
+        /// <param name="elementCreateInfo">ElementCreateInfo for the ShmooAxisSetup being created</param>
+        /// <returns>Returns ShmooAxisSetup element</returns>
+        [XmlParserFactoryMethod(ElementName, NamespaceName)]
+        public static ShmooAxisSetup Create(IElementCreateInfo elementCreateInfo)
         {
-            double value = Points[index];
-            if (ValueDisplayPrecision != null)
-            {
-                value = Math.Round(value, ValueDisplayPrecision.Value);
-            }
-            return new UnitAwareNumericValue(value, BaseUnit, SIPrefix, true).ToString(ValueDisplayFormat, CultureInfo.CurrentCulture);
+            ShmooAxisSetup newAxis = elementCreateInfo.Host != null ? elementCreateInfo.Host.CreateInstance<ShmooAxisSetup>() : new ShmooAxisSetup();
+            newAxis.Init(elementCreateInfo);
+            return newAxis;
         }
 
-        /// <summary>
-        /// If a shmoo task is cancelled, the axes will be depicted differently (simple labeling).
-        /// </summary>
-        /// <param name="index">index of the point</param>
-        /// <returns>the modified display value of the point at the given index</returns>
-        public string GetSimpleLabeledDisplayValueOfPoint(int index)
+
+        /// <inheritdoc/>
+        protected override void Init(IElementCreateInfo info)
         {
-            return SimpleLabel + ": " + GetDisplayValueOfPoint(index);
+            base.Init(info);
+
+            if (info.ForParse)
+            {
+                _isParsing = true;
+                // When the Shmoo Type is Spec or Vf, the specified start and stop values need
+                // to be displayed in the UI as a ratio of percentages.  In the example below, the start and stop values
+                // are converted to percentages before they are saved and the ShmooType is not specified until further
+                // down in the XML.
+                //  <ShmooAxisSetup>
+                //      <Start nptype="String">15.000000000000002 %</Start>
+                //      <Stop nptype="String">176.66666666666669 %</Stop>
+                //      <ShmooType nptype="StringEnum">Spec</ShmooType>
+                //  </ShmooAxisSetup>
+                // This shows how the Start and Stop are order dependent on the Shmoo Type, so they are
+                // applied in a post parse fixup.
+
+                info.FixupRegistrar.RegisterPostParseFixup(this, FixupStartStopForShmooTypeOrderDependency);
+            }
         }
-        /// <summary>
-        /// Gets the label for the axis.
-        /// </summary>
-        /// <value>
-        /// The label.
-        /// </value>
-        public string Label { get; private set; }
+
+        private void FixupStartStopForShmooTypeOrderDependency(Element element, IElementServices services)
+        {
+            if (_startValueForLoading != null)
+            {
+                ShmooTypeCategoryInfo.Start = _startValueForLoading;
+            }
+            if (_stopValueForLoading != null)
+            {
+                ShmooTypeCategoryInfo.Stop = _stopValueForLoading;
+            }
+            _isParsing = false;
+        }
 
         /// <summary>
-        /// Gets the simple label for the axis.
+        /// Gets or sets the name of the axis setup.
         /// </summary>
-        /// <value>
-        /// The label.
-        /// </value>
-        public string SimpleLabel { get; private set; }
+        public string Name
+        {
+            get
+            {
+                return _name;
+            }
+
+            set
+            {
+                if (_name != value)
+                {
+                    string oldValue = _name;
+                    _name = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "Name",
+                        oldValue,
+                        value,
+                        (c, tr) => { _name = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
 
         /// <summary>
-        /// Gets the points for this axes.
+        /// Gets or sets the enum value of the ShmooType.
         /// </summary>
-        /// <value>
-        /// The points.
-        /// </value>
-        public IReadOnlyList<double> Points { get; private set; }
+        public ShmooType ShmooType
+        {
+            get
+            {
+                return _shmooType;
+            }
+
+            set
+            {
+                if (_shmooType != value)
+                {
+                    ShmooType oldValue = _shmooType;
+                    _shmooType = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "ShmooType",
+                        oldValue,
+                        value,
+                        (c, tr) => { _shmooType = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
 
         /// <summary>
-        /// Gets the displaySIPrefix number that user wants to scale to when process an spec axis.
+        /// Gets or sets the SpecVariable property of this axis setup. If it is a empty string, it means that user will be swept manually instead of changing spec variable.
         /// </summary>
-        public double DisplaySIPrefixScalingValue { get; private set; }
+        public string SpecVariable
+        {
+            get
+            {
+                return _specVariable;
+            }
+            set
+            {
+                if (_specVariable != value)
+                {
+                    string oldValue = _specVariable;
+                    _specVariable = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "SpecVariable",
+                        oldValue,
+                        value,
+                        (c, tr) => { _specVariable = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
+
+        public static readonly PropertySymbol NamePropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "Name",
+            element => element.Name,
+            (element, value) => { element.Name = (string)value; },
+            PropertySerializers.StringSerializer,
+            string.Empty);
+
+        public static readonly PropertySymbol ShmooTypePropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "ShmooType",
+            element => element.ShmooType,
+            (element, value) => { element.ShmooType = (ShmooType)value; },
+            PropertySerializers.CreateEnumSerializer<ShmooType>(),
+            ShmooType.None);
+
+        public static readonly PropertySymbol SpecVariablePropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "SpecVariable",
+            element => element.SpecVariable,
+            (element, value) => { element.SpecVariable = (string)value; },
+            PropertySerializers.StringSerializer,
+            string.Empty);
+
+        static internal readonly IElementPropertySerializer UnitAwareNumericPropertySerializer =
+            PropertySerializerHelpers.CreateSerializerForImmutableType<UnitAwareNumericValue>(
+                value => value.ToString(CultureInfo.InvariantCulture),
+                (string representation, out UnitAwareNumericValue value) =>
+                {
+                    return UnitAwareNumericValue.TryParse(representation, CultureInfo.InvariantCulture, out value);
+                });
+
+        public static readonly PropertySymbol StartPropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "Start",
+            element => element.ShmooTypeCategoryInfo.Start,
+            (element, value) =>
+            {
+                // Aside from user use, the Start property is also used by the Shmoo parser
+                // to load the serialized value.  The ShmooTypeCategoryInfo.Start conversions
+                // are dependent on the ShmooTypeCategoryInfo.ShmooType, which will be deserialized
+                // after the Start but before regular post parse fixups.
+                // While parsing, the values are buffered until the post parse fixup is done.
+                if (element._isParsing)
+                {
+                    element._startValueForLoading = (UnitAwareNumericValue)value;
+                }
+                else
+                {
+                    element.Start = (UnitAwareNumericValue)value;
+                }
+            },
+            UnitAwareNumericPropertySerializer,
+            null);
+
+        public static readonly PropertySymbol StopPropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "Stop",
+            element => element.ShmooTypeCategoryInfo.Stop,
+            (element, value) =>
+            {
+                // Aside from user use, the Stop property is also used by the Shmoo parser
+                // to load the serialized value.  The ShmooTypeCategoryInfo.Stop conversions
+                // are dependent on the ShmooTypeCategoryInfo.ShmooType, which will be deserialized
+                // after the Stop but before regular post parse fixups.
+                // While parsing, the values are buffered until the post parse fixup is done.
+                if (element._isParsing)
+                {
+                    element._stopValueForLoading = (UnitAwareNumericValue)value;
+                }
+                else
+                {
+                    element.Stop = (UnitAwareNumericValue)value;
+                }
+            },
+            UnitAwareNumericPropertySerializer,
+            null);
+
+        private void UpdateBaseUnitsIfNeeded(UnitAwareNumericValue valueToBaseOn)
+        {
+            string baseUnit = valueToBaseOn.BaseUnit;
+            if (Start.BaseUnit != baseUnit)
+            {
+                Start = Start.CreateWithNewBaseUnit(baseUnit);
+            }
+            if (Stop.BaseUnit != baseUnit)
+            {
+                Stop = Stop.CreateWithNewBaseUnit(baseUnit);
+            }
+        }
 
         /// <summary>
-        /// Gets the si prefix used for this axis.
+        /// Gets or sets the starting point.
         /// </summary>
-        public string SIPrefix{ get; private set; }
+        public UnitAwareNumericValue Start
+        {
+            get
+            {
+                return ShmooTypeCategoryInfo.Start;
+            }
+
+            set
+            {
+                if (value != ShmooTypeCategoryInfo.Start)
+                {
+                    ValidationUtilities.ValidateHasRequiredBaseUnit(value, ShmooTypeCategoryInfo.RequiredBaseUnit);
+                    UnitAwareNumericValue oldValue = ShmooTypeCategoryInfo.Start;
+                    ShmooTypeCategoryInfo.Start = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "Start",
+                        oldValue,
+                        value,
+                        (c, tr) => { ShmooTypeCategoryInfo.Start = c; },
+                        TransactionHints.None);
+                    UpdateBaseUnitsIfNeeded(value);
+                }
+            }
+        }
 
         /// <summary>
-        /// Gets the base unit used for this axis.
+        /// Gets or sets the stopping point.
         /// </summary>
-        public string BaseUnit { get; private set; }
-        /// <summary>
-        /// Gets the value display precision for this axis.
-        /// </summary>
-        public int? ValueDisplayPrecision { get; }
-        /// <summary>
-        /// Value display format for this axis
-        /// </summary>
-        public string ValueDisplayFormat { get; }
+        public UnitAwareNumericValue Stop
+        {
+            get
+            {
+                return ShmooTypeCategoryInfo.Stop;
+            }
+
+            set
+            {
+                if (ShmooTypeCategoryInfo.Stop != value)
+                {
+                    ValidationUtilities.ValidateHasRequiredBaseUnit(value, ShmooTypeCategoryInfo.RequiredBaseUnit);
+                    UnitAwareNumericValue oldValue = ShmooTypeCategoryInfo.Stop;
+                    ShmooTypeCategoryInfo.Stop = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "Stop",
+                        oldValue,
+                        value,
+                        (c, tr) => { ShmooTypeCategoryInfo.Stop = c; },
+                        TransactionHints.None);
+                    UpdateBaseUnitsIfNeeded(value);
+                }
+            }
+        }
 
         /// <summary>
-        /// Gets a boolean value indicating if the axis is enabled or not.
+        /// Gets the value display precision for the ShmooType.
         /// </summary>
-        public bool Enabled { get; private set; }
+        public int? ValueDisplayPrecision
+        {
+            get
+            {
+                return ShmooTypeCategoryInfo.ValueDisplayPrecision;
+            }
+        }
+
+        /// <summary>
+        /// Gets the value display format for the ShmooType.
+        /// </summary>
+        public string ValueDisplayFormat
+        {
+            get
+            {
+                return ShmooTypeCategoryInfo.ValueDisplayFormat;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the number of steps.
+        /// </summary>
+        public int NumberOfSteps
+        {
+            get
+            {
+                return _numberOfSteps;
+            }
+
+            set
+            {
+                if (_numberOfSteps != value)
+                {
+                    int oldValue = _numberOfSteps;
+                    _numberOfSteps = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "NumberOfSteps",
+                        oldValue,
+                        value,
+                        (c, tr) => { _numberOfSteps = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
+
+        public static readonly PropertySymbol NumberOfStepsPropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "NumberOfSteps",
+            element => element._numberOfSteps,
+            (element, value) => { element._numberOfSteps = (int)value; },
+            PropertySerializers.IntegerSerializer,
+            DefaultNumberOfSteps);
+
+        /// <summary>
+        /// Gets or sets the comma separated list of time sets.
+        /// </summary>
+        public string TimeSets
+        {
+            get
+            {
+                return _timeSets;
+            }
+            set
+            {
+                ValidationUtilities.ValidateCommaSeparatedIdentifiersList(value);
+                if (_timeSets != value)
+                {
+                    string oldValue = _timeSets;
+                    _timeSets = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "TimeSets",
+                        oldValue,
+                        value,
+                        (c, tr) => { _timeSets = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
+
+        public static readonly PropertySymbol TimeSetsPropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "TimeSets",
+            element => element._timeSets,
+            (element, value) => { element._timeSets = (string)value; },
+            PropertySerializers.StringSerializer,
+            string.Empty);
+
+        /// <summary>
+        /// Gets or sets the comma separated list of pin names or pin groups.
+        /// </summary>
+        public string PinItems
+        {
+            get
+            {
+                return _pinItems;
+            }
+            set
+            {
+                ValidationUtilities.ValidateCommaSeparatedIdentifiersList(value);
+                if (_pinItems != value)
+                {
+                    string oldValue = _pinItems;
+                    _pinItems = value;
+                    TransactionRecruiter.EnlistPropertyItem(
+                        this,
+                        "PinItems",
+                        oldValue,
+                        value,
+                        (c, tr) => { _pinItems = c; },
+                        TransactionHints.None);
+                }
+            }
+        }
+
+        public static readonly PropertySymbol PinItemsPropertySymbol = ExposeStaticProperty<ShmooAxisSetup>(
+            "PinItems",
+            element => element._pinItems,
+            (element, value) => { element._pinItems = (string)value; },
+            PropertySerializers.StringSerializer,
+            string.Empty);
     }
 }
