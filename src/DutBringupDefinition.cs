@@ -26,7 +26,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <inheritdoc/>
         [ExportDefinitionFactory(ElementName, NiPbdNamespace.Element)]
         [XmlParserFactoryMethod(ElementName, NiPbdNamespace.Element)]
-        [StaticBindingKeywords("NationalInstruments.PatternBasedDigital.Model.FormulaProviderOwnerBindingKeyword")]
+        [StaticBindingKeywords(FormulaProviderManagementService.FormulaProviderOwnerBindingKeyword)]
         public static DutBringupDefinition Create(IElementCreateInfo info)
         {
             var definition = new DutBringupDefinition();

@@ -20,7 +20,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// XML namespace for the pin levels.
         /// </summary>
-        private const string XmlNamespace = "http://patterns.example/PatternBasedDigital";
+        private const string XmlNamespace = PatternBasedDigitalNamespaceSchema.ParsableNamespaceName;
 
         /// <inheritdoc />
         public override XName XmlElementName
@@ -37,7 +37,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>A pin levels definition.</returns>
         [ExportDefinitionFactory(ModelDefinitionTypeString)]
         [XmlParserFactoryMethod(ElementName, XmlNamespace)]
-        [StaticBindingKeywords("NationalInstruments.PatternBasedDigital.Model.FormulaProviderOwnerBindingKeyword")]
+        [StaticBindingKeywords(FormulaProviderManagementService.FormulaProviderOwnerBindingKeyword)]
         public static PinLevelsDefinition Create(IElementCreateInfo info)
         {
             var def = new PinLevelsDefinition();

@@ -10,11 +10,11 @@ namespace NationalInstruments.PatternBasedDigital.Model
 		public const string ModelDefinitionTypeString = "TimingDefinition";
 		private const string ElementName = ModelDefinitionTypeString;
 
-		public override XName XmlElementName => XName.Get("TimingDefinition", "http://vendor.example/PatternBasedDigital");
+		public override XName XmlElementName => XName.Get(ElementName, PatternBasedDigitalNamespaceSchema.ParsableNamespaceName);
 
 		[ExportDefinitionFactory(ModelDefinitionTypeString)]
-		[XmlParserFactoryMethod(ModelDefinitionTypeString, "http://vendor.example/PatternBasedDigital")]
-		[StaticBindingKeywords("NationalInstruments.PatternBasedDigital.Model.FormulaProviderOwnerBindingKeyword")]
+		[XmlParserFactoryMethod(ModelDefinitionTypeString, PatternBasedDigitalNamespaceSchema.ParsableNamespaceName)]
+		[StaticBindingKeywords(FormulaProviderManagementService.FormulaProviderOwnerBindingKeyword)]
 		public static TimingDefinition Create(IElementCreateInfo info)
 		{
 			var ret = new TimingDefinition();
