@@ -75,7 +75,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 TdmsProperty versionMinorProperty = _tdmsFileManager.TdmsFile.GetProperty("VersionMinor");
                 uint minor = versionMinorProperty.GetValue<uint>();
 
-                _tdmsFileVersion = new Version(unchecked((int)major), unchecked((int)minor));
+                _tdmsFileVersion = new Version((int)major, (int)minor);
             }
             catch (Exception e)
             {
@@ -121,25 +121,25 @@ namespace NationalInstruments.PatternBasedDigital.Model
             uint minCompatibleEditorVersionRequired = 0;
 
             // Try to get a property of the latest file format. This is atomic and can't fail (but the version could be wrong!)
-            TdmsProperty prop = tdmsFileMgr.TdmsFile.GetProperty("MinimumCompatibleEditorVersion");
+            TdmsProperty editorVersionProperty = tdmsFileMgr.TdmsFile.GetProperty("MinimumCompatibleEditorVersion");
 
             // If it is missing, try to get version information from the old previous version, which used a different property name that didn't include Editor.
-            if (prop != null)
+            if (editorVersionProperty != null)
             {
-                minCompatibleEditorVersionRequired = prop.GetValue<uint>();
+                minCompatibleEditorVersionRequired = editorVersionProperty.GetValue<uint>();
             }
             else
             {
                 // This branch might not be reachable, but is here for safety's sake.
                 // Older users of this class might have written files without a min compatible editor version, but we want them to still be able to open them.
-                TdmsProperty prop2 = tdmsFileMgr.TdmsFile.GetProperty("MinimumCompatibleDriverVersion");
-                if (prop2 != null)
+                TdmsProperty driverVersionProperty = tdmsFileMgr.TdmsFile.GetProperty("MinimumCompatibleDriverVersion");
+                if (driverVersionProperty != null)
                 {
-                    minCompatibleEditorVersionRequired = prop2.GetValue<uint>();
+                    minCompatibleEditorVersionRequired = driverVersionProperty.GetValue<uint>();
                 }
             }
 
-            return minCompatibleEditorVersionRequired <= 360710144u;
+            return minCompatibleEditorVersionRequired <= PatternVersionRequirements.CurrentEditorVersion;
         }
 
         private InvalidOperationException CreateNewExceptionWithTdmsErrorPrefix(Exception exception)

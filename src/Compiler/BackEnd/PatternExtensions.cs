@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.IO.Compression;
@@ -32,16 +33,16 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         public static void ToTextFile(this IPattern pattern, string targetFilePath, Options options)
         {
             FileStream fileStream = null;
-            GZipStream decompressionStream = null;
+            GZipStream compressionStream = null;
             StreamWriter writer = null;
             try
             {
                 if (targetFilePath.EndsWith(".gz",
-                    System.StringComparison.OrdinalIgnoreCase))
+                    StringComparison.OrdinalIgnoreCase))
                 {
                     fileStream = LongPathFile.Open(targetFilePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-                    decompressionStream = new GZipStream(fileStream, CompressionMode.Compress);
-                    writer = new StreamWriter(decompressionStream);
+                    compressionStream = new GZipStream(fileStream, CompressionMode.Compress);
+                    writer = new StreamWriter(compressionStream);
                 }
                 else
                 {
@@ -52,7 +53,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             finally
             {
                 writer?.Dispose();
-                decompressionStream?.Dispose();
+                compressionStream?.Dispose();
                 fileStream?.Dispose();
             }
         }

@@ -83,10 +83,10 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 uint minimumEditorVersionRequired = 0;
                 try
                 {
-                    NationalInstruments.Tdms.TdmsProperty minimumEditorVersionRequiredProperty =
+                    TdmsProperty minimumEditorVersionRequiredProperty =
                         fileMgr.TdmsFile.GetProperty("MinimumCompatibleEditorVersion");
 
-                    NationalInstruments.Tdms.TdmsProperty minimumDriverVersionRequiredProperty =
+                    TdmsProperty minimumDriverVersionRequiredProperty =
                         fileMgr.TdmsFile.GetProperty("MinimumCompatibleDriverVersion");
 
                     if (minimumEditorVersionRequiredProperty != null)
@@ -104,7 +104,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     throw new FormatException(LocalizedStrings.InvalidBinaryFileFormat, e);
                 }
 
-                if (minimumEditorVersionRequired > 0x15800000u)
+                if (minimumEditorVersionRequired > PatternVersionRequirements.CurrentEditorVersion)
                 {
                     throw new FormatException(LocalizedStrings.MinimumCompatibleVersionGreaterThanOurVersion);
                 }
@@ -123,13 +123,13 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                         _pattern.Version.Minor = 1;
                     }
 
-                    NationalInstruments.Tdms.TdmsProperty downgradeWarningOnSaveVersionProperty = fileMgr.TdmsFile.GetProperty("DowngradeWarningOnSaveVersion");
+                    TdmsProperty downgradeWarningOnSaveVersionProperty = fileMgr.TdmsFile.GetProperty("DowngradeWarningOnSaveVersion");
                     if (downgradeWarningOnSaveVersionProperty != null)
                     {
                         _pattern.DowngradeWarningOnSaveVersion = downgradeWarningOnSaveVersionProperty.GetValue<uint>();
                     }
 
-                    NationalInstruments.Tdms.TdmsProperty compiledWithVersionProperty = fileMgr.TdmsFile.GetProperty("CompiledWithVersion");
+                    TdmsProperty compiledWithVersionProperty = fileMgr.TdmsFile.GetProperty("CompiledWithVersion");
                     if (compiledWithVersionProperty != null)
                     {
                         _compiledWithVersion = compiledWithVersionProperty.GetValue<uint>();
@@ -151,7 +151,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                         fileMgr.TdmsFile.GetChannelGroup("PinItem"),
                         out scanPinCount);
 
-                    NationalInstruments.Tdms.TdmsChannelGroup patternGroup =
+                    TdmsChannelGroup patternGroup =
                         fileMgr.TdmsFile.GetChannelGroup("Pattern");
 
                     DecompileExportNameChannel(patternGroup);
@@ -203,7 +203,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Reads the timing set names from the timing set group.
         /// </summary>
         /// <param name="timeSetGroup">The timing set data group.</param>
-        private void DecompileTimingSetGroup(NationalInstruments.Tdms.TdmsChannelGroup timeSetGroup)
+        private void DecompileTimingSetGroup(TdmsChannelGroup timeSetGroup)
         {
             TdmsChannel channel = timeSetGroup.GetChannel("Name");
             _timeSets = channel.GetData<string>(0, (int) channel.DataCount);
@@ -213,7 +213,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Reads the source waveform names from the source waveform group.
         /// </summary>
         /// <param name="sourceWaveformGroup">The source waveform data group.</param>
-        private void DecompileSourceWaveformGroup(NationalInstruments.Tdms.TdmsChannelGroup sourceWaveformGroup)
+        private void DecompileSourceWaveformGroup(TdmsChannelGroup sourceWaveformGroup)
         {
             if (sourceWaveformGroup != null)
             {
@@ -230,7 +230,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Reads the capture waveform names from the capture waveform group.
         /// </summary>
         /// <param name="captureWaveformGroup">The capture waveform data group.</param>
-        private void DecompileCaptureWaveformGroup(NationalInstruments.Tdms.TdmsChannelGroup captureWaveformGroup)
+        private void DecompileCaptureWaveformGroup(TdmsChannelGroup captureWaveformGroup)
         {
             if (captureWaveformGroup != null)
             {
@@ -247,7 +247,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Reads the imported label names from the import group.
         /// </summary>
         /// <param name="importGroup">The imported label data group.</param>
-        private void DecompileImportGroup(NationalInstruments.Tdms.TdmsChannelGroup importGroup)
+        private void DecompileImportGroup(TdmsChannelGroup importGroup)
         {
             TdmsChannel channel = importGroup.GetChannel("Name");
             _importLabelNames = channel.GetData<string>(0, (int) channel.DataCount);
@@ -258,7 +258,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// </summary>
         /// <param name="pinGroup">The pin list data group.</param>
         /// <param name="scanPinCount">The number of pins that are scan pins.</param>
-        private void DecompilePinItemGroup(NationalInstruments.Tdms.TdmsChannelGroup pinGroup, out int scanPinCount)
+        private void DecompilePinItemGroup(TdmsChannelGroup pinGroup, out int scanPinCount)
         {
             TdmsChannel pinGroupChannel = pinGroup.GetChannel("PinGroup");
             TdmsChannel pinGroupFormatChannel = pinGroup.GetChannel("PinGroupFormat");
@@ -328,7 +328,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Reads the exportLabelName channel from the given group and adds the values to the pattern's exported labels collection.
         /// </summary>
         /// <param name="patternGroup">The group containing the export label channel.</param>
-        private void DecompileExportNameChannel(NationalInstruments.Tdms.TdmsChannelGroup patternGroup)
+        private void DecompileExportNameChannel(TdmsChannelGroup patternGroup)
         {
             TdmsChannel exportLabelNameChannel = patternGroup.GetChannel("ExportLabelName");
             string[] exportedLabelNames = exportLabelNameChannel.GetData<string>(0, (int) exportLabelNameChannel.DataCount);
@@ -348,7 +348,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// Decompiles the group of vectors (pattern group) and adds the data to the pattern.
         /// </summary>
         /// <param name="patternGroup">The vectors data group.</param>
-        private void DecompileLegacyFormatPatternGroup(NationalInstruments.Tdms.TdmsChannelGroup patternGroup)
+        private void DecompileLegacyFormatPatternGroup(TdmsChannelGroup patternGroup)
         {
             TdmsProperty keepAliveProperty = patternGroup.GetProperty("IsKeepAlive");
             _pattern.IsKeepAlivePattern = (keepAliveProperty != null) ?
@@ -367,7 +367,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             TdmsChannel commentChannel = patternGroup.GetChannel("Comment");
             TdmsChannel instructionChannel = patternGroup.GetChannel("Instruction");
 
-            int pinCount = (int)_pattern.PinCount;
+            int pinCount = _pattern.PinCount;
             int pinStateLengthInBytes = (pinCount % 2 == 0) ? pinCount / 2 : (pinCount / 2) + 1;
             int vectorIndex = 0;
             PinState[,] tempPinStatesBuffer = new PinState[pinCount, 1];
@@ -427,10 +427,10 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     }
 
                     // Extract the timing set index part of the instruction.
-                    uint timeSetIndex = instructions[chunkIndex] & 0x0F800000u;
-                    if (timeSetIndex != 0x0F800000u)
+                    uint timeSetIndex = instructions[chunkIndex] & TimberWolfRegisterMap.TimeSetMask;
+                    if (timeSetIndex != TimberWolfRegisterMap.TimeSetPrevious)
                     {
-                        _pattern.SetVectorTimeSet(localVectorIndex, _timeSets[timeSetIndex >> 23]);
+                        _pattern.SetVectorTimeSet(localVectorIndex, _timeSets[timeSetIndex >> TimberWolfRegisterMap.TimeSetBitPosition]);
                     }
 
                     // Parse the opcode bits from the rest of the instruction.
@@ -446,7 +446,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// </summary>
         /// <param name="patternGroup">The vectors data group.</param>
         /// <param name="scanPinCount">Total number of scan pins.</param>
-        private void DecompilePatternGroup(NationalInstruments.Tdms.TdmsChannelGroup patternGroup, int scanPinCount)
+        private void DecompilePatternGroup(TdmsChannelGroup patternGroup, int scanPinCount)
         {
             TdmsProperty keepAliveProperty = patternGroup.GetProperty("IsKeepAlive");
             _pattern.IsKeepAlivePattern = (keepAliveProperty != null) ? keepAliveProperty.GetValue<bool>() : false;
@@ -508,7 +508,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             DecompileComments(patternGroup, numberOfVectors, maxEdgeMultiplierUsed);
         }
 
-        private IEnumerable<byte> EnumerateCompressedBlocksAsBytes(NationalInstruments.Tdms.TdmsChannelGroup channelGroup, string channelName, string compressedLengthsChannelName, string decompressedLengthsChannelName)
+        private IEnumerable<byte> EnumerateCompressedBlocksAsBytes(TdmsChannelGroup channelGroup, string channelName, string compressedLengthsChannelName, string decompressedLengthsChannelName)
         {
             TdmsChannel channel = channelGroup.GetChannel(channelName);
 
@@ -537,7 +537,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             }
         }
         
-        private IEnumerable<UInt32> EnumerateCompressedBlocksAsUInt32s(NationalInstruments.Tdms.TdmsChannelGroup channelGroup, string channelName, string compressedLengthsChannelName, string decompressedLengthsChannelName)
+        private IEnumerable<UInt32> EnumerateCompressedBlocksAsUInt32s(TdmsChannelGroup channelGroup, string channelName, string compressedLengthsChannelName, string decompressedLengthsChannelName)
         {
             TdmsChannel channel = channelGroup.GetChannel(channelName);
 
@@ -724,15 +724,15 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 int commentsOffsetBase = vectorsToWrite * maxEdgeMultiplierUsed * 8;
                 for (int vectorIndex = 0; vectorIndex < vectorsToWrite; ++vectorIndex)
                 {
-                    for (int pinIndex = 0; pinIndex < maxEdgeMultiplierUsed; ++pinIndex)
+                    for (int edgeXIndex = 0; edgeXIndex < maxEdgeMultiplierUsed; ++edgeXIndex)
                     {
-                        int metaDataOffset = vectorIndex * maxEdgeMultiplierUsed + pinIndex;
+                        int metaDataOffset = vectorIndex * maxEdgeMultiplierUsed + edgeXIndex;
                         int commentLength = BitConverter.ToInt32(decompressedData, metaDataOffset * 8);
                         if (commentLength > 0)
                         {
                             int commentOffset = BitConverter.ToInt32(decompressedData, metaDataOffset * 8 + 4);
                             string comment = UTF8Encoding.UTF8.GetString(decompressedData, commentOffset + commentsOffsetBase, commentLength);
-                            _pattern.SetVectorComment(vectorOffset + vectorIndex, pinIndex, comment);
+                            _pattern.SetVectorComment(vectorOffset + vectorIndex, edgeXIndex, comment);
                         }
                     }
                 }
@@ -746,7 +746,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// <param name="patternGroup">The vectors data group.</param>
         /// <param name="vectorCount">The total vectors.</param>
         /// <param name="scanVectorIndices">The vector indices that are scan items.</param>
-        private void DecompileInstructions(NationalInstruments.Tdms.TdmsChannelGroup patternGroup, int vectorCount, out List<int> scanVectorIndices)
+        private void DecompileInstructions(TdmsChannelGroup patternGroup, int vectorCount, out List<int> scanVectorIndices)
         {
             scanVectorIndices = new List<int>();
 
@@ -760,10 +760,10 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     }
                     uint instruction = enumerator.Current;
                     // Extract the timing set index part of the instruction.
-                    uint timeSetIndex = instruction & 0x0F800000u;
-                    if (timeSetIndex != 0x0F800000u)
+                    uint timeSetIndex = instruction & TimberWolfRegisterMap.TimeSetMask;
+                    if (timeSetIndex != TimberWolfRegisterMap.TimeSetPrevious)
                     {
-                        _pattern.SetVectorTimeSet(vectorIndex, _timeSets[timeSetIndex >> 23]);
+                        _pattern.SetVectorTimeSet(vectorIndex, _timeSets[timeSetIndex >> TimberWolfRegisterMap.TimeSetBitPosition]);
                     }
                     SetVectorCommand(vectorIndex, instruction);
                     if (TimberWolfRegisterMap.IsScanOpcode(instruction))
@@ -789,7 +789,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// <returns>An instance of an opcode with the specified target set.</returns>
         public static IOpcode CreateCommandFromOpcodeBitsAndTarget(uint opcodeValue, string target, OpcodeTargetReferenceType targetReferenceType)
         {
-            uint basicInstruction = (uint)(opcodeValue & 0xF0000000u);
+            uint basicInstruction = opcodeValue & TimberWolfRegisterMap.CommandBitmask;
             OpcodeFlags source = (OpcodeFlags) (opcodeValue & 0x00030000u);
             OpcodeFlags capture = (OpcodeFlags) (opcodeValue & 0x00200000u);
             // The source value is among the default 0 values in the opcode, but
@@ -805,25 +805,25 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             IOpcode opcode;
             switch (basicInstruction)
             {
-            case 0x00000000u:
+            case TimberWolfRegisterMap.CommandNop:
                 opcode = new NoOp(opcodeValue);
                 break;
-            case 0x10000000u:
+            case TimberWolfRegisterMap.CommandRepeat:
                 opcode = new Repeat(opcodeValue);
                 break;
-            case 0x20000000u:
+            case TimberWolfRegisterMap.CommandJumpSubRoutine:
                 opcode = new CallCode(opcodeValue, target);
                 break;
-            case 0x30000000u:
+            case TimberWolfRegisterMap.CommandReturnSubRoutine:
                 opcode = new ReturnCode(opcodeValue);
                 break;
-            case 0x40000000u:
+            case TimberWolfRegisterMap.CommandSetLoop:
                 opcode = new SetLoop(opcodeValue);
                 break;
-            case 0x50000000u:
+            case TimberWolfRegisterMap.CommandEndLoop:
                 opcode = new EndLoop(opcodeValue, target);
                 break;
-            case 0x60000000u:
+            case TimberWolfRegisterMap.CommandModifyCpuFlags:
                 SetSequencerFlag setInstruction = new SetSequencerFlag(opcodeValue);
                 ClearSequencerFlag clearInstruction = new ClearSequencerFlag(opcodeValue);
 
@@ -844,9 +844,9 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 }
                 opcode = clearInstruction;
                 break;
-            case 0x70000000u:
-                bool jumpIsTrigger = ((opcodeValue & 0x00004000u) != 0);
-                bool jumpUnconditional = ((opcodeValue & 0x000F0000u) == 0x000F0000u);
+            case TimberWolfRegisterMap.CommandJump:
+                bool jumpIsTrigger = ((opcodeValue & TimberWolfRegisterMap.JumpPopLoopStackMask) != 0);
+                bool jumpUnconditional = ((opcodeValue & TimberWolfRegisterMap.JumpConditionMask) == TimberWolfRegisterMap.JumpConditionAlways);
 
                 if (jumpIsTrigger) // ExitLoop and ExitLoopIf.
                 {
@@ -857,8 +857,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     opcode = jumpUnconditional ? (IOpcode)new Jump(opcodeValue, target) : new JumpIf(opcodeValue, target);
                 }
                 break;
-            case 0x90000000u:
-                if ((opcodeValue & 0x00040000u) != 0) // Triggers.
+            case TimberWolfRegisterMap.CommandSetEvent:
+                if ((opcodeValue & TimberWolfRegisterMap.SetEventCommandModeTriggerEnabled) != 0) // Triggers.
                 {
                     ResetTrigger resetTrigger = new ResetTrigger(opcodeValue);
                     if (!resetTrigger.HasAnySetBitFlags())
@@ -896,38 +896,38 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     }
                 }
                 break;
-            case 0xA0000000u:
+            case TimberWolfRegisterMap.CommandWriteReg:
                 opcode = new WriteRegister(opcodeValue);
                 break;
-            case 0xB0000000u:
+            case TimberWolfRegisterMap.CommandSendMemory:
                 opcode = new SourceStart(opcodeValue, target);
                 break;
-            case 0xC0000000u:
-                switch (opcodeValue & (0x00004000u | 0x00008000u))
+            case TimberWolfRegisterMap.CommandReceiveMemory:
+                switch (opcodeValue & (TimberWolfRegisterMap.ReceiveMemoryStartEngine | TimberWolfRegisterMap.ReceiveMemoryStopEngine))
                 {
-                case 0x00004000u:
+                case TimberWolfRegisterMap.ReceiveMemoryStartEngine:
                     opcode = new CaptureStart(opcodeValue, target);
                     break;
-                case 0x00008000u:
+                case TimberWolfRegisterMap.ReceiveMemoryStopEngine:
                     opcode = new CaptureStop(opcodeValue);
                     break;
                 default:
                     throw new LogicException(LocalizedStrings.InvalidCaptureStartAndStopBitSetting);
                 }
                 break;
-            case 0xF0000000u:
-                switch (opcodeValue & 0x0000000Fu)
+            case TimberWolfRegisterMap.CommandControl:
+                switch (opcodeValue & TimberWolfRegisterMap.ControlActionMask)
                 {
-                case 0x0u:
+                case TimberWolfRegisterMap.ControlActionKeepAlive:
                     opcode = new KeepAlive(opcodeValue);
                     break;
-                case 0xFu:
+                case TimberWolfRegisterMap.ControlActionHalt:
                     opcode = new Halt(opcodeValue);
                     break;
-                case 0x1u:
+                case TimberWolfRegisterMap.ControlActionSetSourcePinState:
                     opcode = new SourceDReplace(opcodeValue);
                     break;
-                case 0x2u:
+                case TimberWolfRegisterMap.ControlActionScanStartStop:
                     opcode = new Scan(opcodeValue);
                     break;
                 default:
@@ -938,7 +938,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 opcode = new NoOp(opcodeValue);
                 break;
             }
-            Log.Assert(0u, opcode.Target == target && opcode.TargetReferenceType == targetReferenceType &&
+            Log.Assert(CommonMessage.Assert, opcode.Target == target && opcode.TargetReferenceType == targetReferenceType &&
                 (targetReferenceType == OpcodeTargetReferenceType.None || !String.IsNullOrEmpty(target)), "Invalid target and/or targetReferenceType.");
             return opcode;
         }
@@ -962,31 +962,31 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             string target;
             OpcodeTargetReferenceType targetReferenceType;
 
-            uint opcodeFamilyMask = opcodeValue & 0xF0000000u;
+            uint opcodeFamilyMask = opcodeValue & TimberWolfRegisterMap.CommandBitmask;
             // Check the highest 4-bits of the opcode value to see what subopcode is here.
             switch (opcodeFamilyMask)
             {
-            case 0x20000000u:
-            case 0x50000000u:
-            case 0x70000000u:
+            case TimberWolfRegisterMap.CommandJumpSubRoutine:
+            case TimberWolfRegisterMap.CommandEndLoop:
+            case TimberWolfRegisterMap.CommandJump:
                 // Get the individual parts of the opcode.
-                target = this.GetCommandTargetLabel(opcodeValue);
+                target = GetCommandTargetLabel(opcodeValue);
                 targetReferenceType = OpcodeTargetReferenceType.Label;
                 opcodeValue &= ~0x00003FFFu;
                 break;
-            case 0xB0000000u:
-                target = _sourceWaveforms[opcodeValue & 0x1FFu];
+            case TimberWolfRegisterMap.CommandSendMemory:
+                target = _sourceWaveforms[opcodeValue & TimberWolfRegisterMap.SendMemoryWaveformBitsMask];
                 targetReferenceType = OpcodeTargetReferenceType.SourceWaveform;
-                opcodeValue &= ~0x000001FFu;
+                opcodeValue &= ~TimberWolfRegisterMap.SendMemoryWaveformBitsMask;
                 break;
-            case 0xC0000000u:
-                if ((opcodeValue & 0x00008000u) == 0u &&
-                    (opcodeValue & 0x00004000u) != 0u)
+            case TimberWolfRegisterMap.CommandReceiveMemory:
+                if ((opcodeValue & TimberWolfRegisterMap.ReceiveMemoryStopEngine) == 0u &&
+                    (opcodeValue & TimberWolfRegisterMap.ReceiveMemoryStartEngine) != 0u)
                 {
                     // Only set targets for Capture Starts.
-                    target = _captureWaveforms[opcodeValue & 0x1FFu];
+                    target = _captureWaveforms[opcodeValue & TimberWolfRegisterMap.ReceiveMemoryWaveformBitsMask];
                     targetReferenceType = OpcodeTargetReferenceType.CaptureWaveform;
-                    opcodeValue &= ~0x000001FFu;
+                    opcodeValue &= ~TimberWolfRegisterMap.ReceiveMemoryWaveformBitsMask;
                 }
                 else // Capture Stops have no target.
                 {
@@ -1012,8 +1012,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// <returns>The string target of the command.</returns>
         private string GetCommandTargetLabel(uint opcodeValue)
         {        
-            bool isImported = (opcodeValue & 0x2000u) == 0x2000u;
-            uint ordinal = opcodeValue & 0x1FFFu;
+            bool isImported = (opcodeValue & TimberWolfRegisterMap.JumpAddressIsImportedMask) == TimberWolfRegisterMap.JumpAddressIsImportedEnabled;
+            uint ordinal = opcodeValue & TimberWolfRegisterMap.JumpAddressMask;
 
             // Locals and imports have different stores in TDMS, grab the correct one.
             return !isImported ? _localLabelNames[(int) ordinal] : _importLabelNames[(int) ordinal];
@@ -1025,7 +1025,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// </summary>
         /// <param name="patternGroup">The vectors data group.</param>
         /// <returns>The label names keyed by vector location.</returns>
-        private Dictionary<int, string> BuildLegacyLocalLabelLocationNameDictionary(NationalInstruments.Tdms.TdmsChannelGroup patternGroup)
+        private Dictionary<int, string> BuildLegacyLocalLabelLocationNameDictionary(TdmsChannelGroup patternGroup)
         {
             TdmsChannel localLabelLocationsChannel =
                 patternGroup.GetChannel("LocalLabelLocation");

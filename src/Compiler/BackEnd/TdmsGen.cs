@@ -83,7 +83,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
         private UInt32 GenerateVersionChannels(TdmsFile tdmsFile)
         {
-            tdmsFile.AddProperty("CompiledWithVersion", TdmsPropertyDataType.U32, 0x15_80_00_00u);
+            tdmsFile.AddProperty("CompiledWithVersion", TdmsPropertyDataType.U32, PatternVersionRequirements.CurrentEditorVersion);
             tdmsFile.AddProperty("VersionMajor", TdmsPropertyDataType.U32, Pattern.Version.Major);
             tdmsFile.AddProperty("VersionMinor", TdmsPropertyDataType.U32, Pattern.Version.Minor);
 
@@ -104,7 +104,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// </param>
         protected void GenerateHeaderComments(TdmsFile tdmsFile)
         {
-            TdmsChannel nameChannel = tdmsFile.AddChannelGroup("Header").AddChannel("Comment", TdmsDataType.String);
+            TdmsChannel commentChannel = tdmsFile.AddChannelGroup("Header").AddChannel("Comment", TdmsDataType.String);
 
             if (Pattern.HeaderComments.Count > 0)
             {
@@ -116,7 +116,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                     headerComments[i++] = str;
                 }
 
-                AppendData(nameChannel, headerComments);
+                AppendData(commentChannel, headerComments);
             }
         }
 
@@ -234,7 +234,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             AppendData(formatChannel, pinGroupFormatList);
             AppendData(pinNameChannel, pinNameList);
             AppendData(pinNameGrpIndexChannel, pinNameGrpIdxList);
-            if (_minimumCompatibleDriverVersion >= 0x13000000u)
+            if (_minimumCompatibleDriverVersion >= PatternVersionRequirements.Version_19_0)
             {
                 TdmsChannel pinTypeChannel = pinItemGroup.AddChannel("PinType", TdmsDataType.I32);
                 AppendData(pinTypeChannel, pinTypeList);
@@ -256,7 +256,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             patternGroup.AddProperty("VectorCount", TdmsPropertyDataType.I32, Pattern.VectorCount);
             patternGroup.AddProperty("IsKeepAlive", TdmsPropertyDataType.Boolean, Pattern.IsKeepAlivePattern);
 
-            if (_minimumCompatibleDriverVersion >= 0x12000000u)
+            if (_minimumCompatibleDriverVersion >= PatternVersionRequirements.Version_18_0)
             {
                 patternGroup.AddProperty("MaxEdgeMultiplierUsed", TdmsPropertyDataType.I32, Pattern.MaxEdgeMultiplierUsed);
                 patternGroup.AddProperty("PinDataWidthInBytes", TdmsPropertyDataType.I32, PinDataWidthInBytes);
@@ -419,8 +419,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                         {
                             byte[] compressedData = ZLib.Compress(scanPinData);
                             AppendData(pinStateChannel, compressedData);
-                            compressedLengthsChannel.AppendData((int)compressedData.Length);
-                            decompressedLengthsChannel.AppendData((int)scanPinData.Length);
+                            compressedLengthsChannel.AppendData(compressedData.Length);
+                            decompressedLengthsChannel.AppendData(scanPinData.Length);
                             scanPinStateDataOffsetToFill = 0;
                         }
                     }
@@ -435,8 +435,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 Array.Resize<byte>(ref scanPinData, scanPinStateDataOffsetToFill);
                 byte[] compressedData = ZLib.Compress(scanPinData);
                 AppendData(pinStateChannel, compressedData);
-                compressedLengthsChannel.AppendData((int)compressedData.Length);
-                decompressedLengthsChannel.AppendData((int)scanPinData.Length);
+                compressedLengthsChannel.AppendData(compressedData.Length);
+                decompressedLengthsChannel.AppendData(scanPinData.Length);
             }
         }
 
@@ -556,7 +556,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
                 byte[] compressedData = ZLib.Compress(pinDataArray);
                 AppendData(pinStateChannel, compressedData);
-                compressedLengthsChannel.AppendData((int)compressedData.Length);
+                compressedLengthsChannel.AppendData(compressedData.Length);
                 decompressedLengthsChannel.AppendData(pinDataArray.Length);
 
                 vectorIndex += blockSize;
@@ -626,8 +626,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
                     byte[] compressedComments = ZLib.Compress(uncompressedBytes);
                     AppendData(commentChannel, compressedComments);
-                    compressedLengthsChannel.AppendData((int)compressedComments.Length);
-                    decompressedLengthsChannel.AppendData((int)uncompressedBytes.Length);
+                    compressedLengthsChannel.AppendData(compressedComments.Length);
+                    decompressedLengthsChannel.AppendData(uncompressedBytes.Length);
 
                     vectorIndex += blockSize;
                 }
@@ -658,7 +658,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
                 byte[] compressedArray = ZLib.Compress(instructionData);
                 AppendData(instructionChannel, compressedArray);
-                compressedLengthsChannel.AppendData((int)compressedArray.Length);
+                compressedLengthsChannel.AppendData(compressedArray.Length);
                 decompressedLengthsChannel.AppendData(instructionData.Length * 4);
 
                 vectorIndex += blockSize;
@@ -827,13 +827,13 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
         /// </param>
         protected UInt32 GetTimingSetRegisterBits(int vectorIndex)
         {
-            UInt32 value = 0x0F800000u;
+            UInt32 value = TimberWolfRegisterMap.TimeSetPrevious;
 
             string timeSet = Pattern.GetVectorTimeSet(vectorIndex);
 
             if (timeSet != "-")
             {
-                value = (UInt32)(_timeSetNameIndexDict[timeSet] << 23);
+                value = (UInt32)(_timeSetNameIndexDict[timeSet] << TimberWolfRegisterMap.TimeSetBitPosition);
             }
             return value;
         }
@@ -911,7 +911,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
                 throw new InvalidOperationException("Label used in opcode not found!!");
             }
 
-            return (UInt16)value;
+            return value;
         }
 
         private static void AppendData<T>(TdmsChannel channel, List<T> data)

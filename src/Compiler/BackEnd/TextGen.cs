@@ -151,7 +151,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             }
 
             scanVectorColumnWidth = 1;
-            foreach (var scanPinIndex in Enumerable.Range(0, (int) Pattern.PinCount).Where(pinIndex => Pattern.IsScanPin(pinIndex)))
+            foreach (var scanPinIndex in Enumerable.Range(0, Pattern.PinCount).Where(pinIndex => Pattern.IsScanPin(pinIndex)))
             {
                 string pinName = Pattern.GetPinName(scanPinIndex);
                 scanVectorColumnWidth = Math.Max(scanVectorColumnWidth, pinName.Length);
@@ -283,7 +283,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
 
                 textColumnWriter.WriteNextColumnValue("{");
                 textColumnWriter.EndRow();
-                foreach (var scanPinIndex in Enumerable.Range(0, (int) Pattern.PinCount).Where(pinIndex => Pattern.IsScanPin(pinIndex)))
+                foreach (var scanPinIndex in Enumerable.Range(0, Pattern.PinCount).Where(pinIndex => Pattern.IsScanPin(pinIndex)))
                 {
                     string pinName = Pattern.GetPinName(scanPinIndex);
                     int effectiveEdgeX = Pattern.GetEffectiveEdgeMultiplierAtVectorAndPin(vectorIndex, scanPinIndex);
@@ -348,18 +348,18 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             textColumnWriter.WriteNextColumnValue(@".edge_multiplier");
             textColumnWriter.WriteNextColumnValue(string.Empty);
 
-            for (var itemPinItemIndex = 0; itemPinItemIndex < vectorEdgeX.Length; itemPinItemIndex++)
+            for (var pinItemIndex = 0; pinItemIndex < vectorEdgeX.Length; pinItemIndex++)
             {
                 string multipliers = string.Empty;
                 // This builds a string for both pins of a given pin item, the dictionary never had an
                 // entry for an edge at not "0" so it will write out bot pins.
-                foreach (var x in vectorEdgeX[itemPinItemIndex])
+                foreach (var x in vectorEdgeX[pinItemIndex])
                 {
                     // Building a stream of repeated "2x" for "2 pins". There could be 512 pins.
                     multipliers += string.Format("{0}x", x);
                 }
 
-                if (itemPinItemIndex == Pattern.PinItems.Count - 1)
+                if (pinItemIndex == Pattern.PinItems.Count - 1)
                 {
                     multipliers += ";";
                 }

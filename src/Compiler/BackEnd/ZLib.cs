@@ -8,7 +8,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
     {
         private const string DllName = "NationalInstruments.PatternBasedDigital.Zlib.dll";
 
-        [DllImport("NationalInstruments.PatternBasedDigital.Zlib.dll", ExactSpelling = true, CharSet = CharSet.Ansi)]
+        [DllImport(DllName, ExactSpelling = true, CharSet = CharSet.Ansi)]
         private static extern ReturnCode compress(
             byte[] dest,
             ref ulong destLen,
@@ -16,7 +16,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             ulong sourceLen
             );
 
-        [DllImport("NationalInstruments.PatternBasedDigital.Zlib.dll", ExactSpelling = true, CharSet = CharSet.Ansi)]
+        [DllImport(DllName, ExactSpelling = true, CharSet = CharSet.Ansi)]
         private static extern ReturnCode compress(
             byte[] dest,
             ref ulong destLen,
@@ -24,12 +24,12 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             ulong sourceLen
             );
 
-        [DllImport("NationalInstruments.PatternBasedDigital.Zlib.dll", ExactSpelling = true, CharSet = CharSet.Ansi)]
+        [DllImport(DllName, ExactSpelling = true, CharSet = CharSet.Ansi)]
         private static extern ulong compressBound(
             ulong sourceLen
             );
 
-        [DllImport("NationalInstruments.PatternBasedDigital.Zlib.dll", ExactSpelling = true, CharSet = CharSet.Ansi)]
+        [DllImport(DllName, ExactSpelling = true, CharSet = CharSet.Ansi)]
         private static extern ReturnCode uncompress(
             byte[] dest,
             ref ulong destLen,
@@ -37,7 +37,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.BackEnd
             ulong sourceLen
             );
 
-        [DllImport("NationalInstruments.PatternBasedDigital.Zlib.dll", ExactSpelling = true, CharSet = CharSet.Ansi)]
+        [DllImport(DllName, ExactSpelling = true, CharSet = CharSet.Ansi)]
         private static extern ReturnCode uncompress(
             uint[] dest,
             ref ulong destLen,

@@ -25,9 +25,9 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd
         public static void FromText(this IPattern pattern, TextReader source, Options options,
             IPinMap pinMap)
         {
-            var analyzer = new TextParser(source, pattern, options, pinMap);
+            var parser = new TextParser(source, pattern, options, pinMap);
 
-            analyzer.ParsePattern();
+            parser.ParsePattern();
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd
 
                 if (sourceFilePath.EndsWith(".gz", StringComparison.OrdinalIgnoreCase))
                 {
-                    fs = LongPathFile.Open(sourceFilePath, System.IO.FileMode.Open,
+                    fs = LongPathFile.Open(sourceFilePath, FileMode.Open,
                         FileAccess.Read, FileShare.Read);
                     gZipStream = new GZipStream(fs, CompressionMode.Decompress);
                     sr = new StreamReader(gZipStream);

@@ -55,9 +55,9 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd
         {
             if (pattern.IsKeepAlivePattern)
             {
-                if (pattern.VectorCount + count > 16)
+                if (pattern.VectorCount + count > SemanticAnalyzer.KeepAlivePatternVectorCountLimit)
                 {
-                    throw new CompileException(SemaError.ExceededKeepAlivePatternVectorCountLimit, 16);
+                    throw new CompileException(SemaError.ExceededKeepAlivePatternVectorCountLimit, SemanticAnalyzer.KeepAlivePatternVectorCountLimit);
                 }
 
                 if (insertIndex == pattern.VectorCount)

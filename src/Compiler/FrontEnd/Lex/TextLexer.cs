@@ -420,7 +420,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
                 }
             }
 
-            // Set the token to the kind computed based on _builder.
+            // Set the token to the kind computed based on _tokenBuilder.
             token.Set(_tokenBuilder.ToString());
             return token;
         }
@@ -429,7 +429,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
     /// <summary>
     /// A set of values that identify the name of the syntactic component.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field), System.Diagnostics.CodeAnalysis.SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileHeaderFileNameDocumentationMustMatchTypeName", Justification = "Reviewed.")]
+    [AttributeUsage(AttributeTargets.Field), SuppressMessage("StyleCop.CSharp.DocumentationRules", "SA1649:FileHeaderFileNameDocumentationMustMatchTypeName", Justification = "Reviewed.")]
     internal sealed class NameAttribute : Attribute
     {
         /// <summary>

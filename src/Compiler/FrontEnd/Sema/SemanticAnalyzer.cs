@@ -24,8 +24,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
         ////
         internal const int KeepAlivePatternVectorCountLimit = 16;
 
-        private static readonly System.Collections.Generic.HashSet<Version> SupportedFileFormatVersions =
-            new System.Collections.Generic.HashSet<System.Version>
+        private static readonly HashSet<Version> SupportedFileFormatVersions =
+            new HashSet<Version>
                 {
                     new Version(1, 0),
                     new Version(1, 1)
@@ -38,8 +38,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
         internal static readonly HashSet<PinState> AllowedPinStatesForKeepAlivePatterns =
             new HashSet<PinState> {PinState.Low, PinState.High, PinState.Z, PinState.X, PinState.DoNotCare};
         
-        private static readonly System.Collections.Generic.HashSet<int> SupportedEdgeMultiplierValues =
-            new System.Collections.Generic.HashSet<int> {1, 2};
+        private static readonly HashSet<int> SupportedEdgeMultiplierValues =
+            new HashSet<int> {1, 2};
 
         private int _pinGroupIndex;
         private int _vectorIndex;
@@ -52,16 +52,16 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
 
         private int m_edgeXForPinItemsMax;
 
-        private readonly List<Int32> _edgeXForPins = new System.Collections.Generic.List<int>();
-        private readonly List<Int32> _edgeXForPinItems = new System.Collections.Generic.List<int>();
+        private readonly List<Int32> _edgeXForPins = new List<int>();
+        private readonly List<Int32> _edgeXForPinItems = new List<int>();
         private readonly List<String> _vectorComments = new List<string>();
         private readonly List<OpcodeFlags> _vectorOpcodeFlags = new List<OpcodeFlags>();
 
-        private readonly System.Collections.Generic.HashSet<string> _sourceWaveformNames = new System.Collections.Generic.HashSet<string>();
-        private readonly System.Collections.Generic.HashSet<string> _captureWaveformNames = new System.Collections.Generic.HashSet<string>();
+        private readonly HashSet<string> _sourceWaveformNames = new HashSet<string>();
+        private readonly HashSet<string> _captureWaveformNames = new HashSet<string>();
 
         private readonly IPattern _pattern;
-        private readonly NationalInstruments.Semiconductor.Specifications.IPinMap _pinMap;
+        private readonly IPinMap _pinMap;
         private readonly Options _options;
 
         private SourceLocation _exportDelcarationLocation;
@@ -76,9 +76,9 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
 
         private int _scanPinIndex;
 
-        private readonly System.Collections.Generic.Dictionary<string, Token> _unresolvedLabelTokenDict;
+        private readonly Dictionary<string, Token> _unresolvedLabelTokenDict;
 
-        private System.Collections.Generic.HashSet<string> _localLabels;
+        private HashSet<string> _localLabels;
         private Version _loadedFileVersion;
 
         #endregion Private Data
@@ -144,8 +144,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
 
             if (_loadedFileVersion < PatternVersions.Current)
             {
-                _pattern.Version.Major = 1;
-                _pattern.Version.Minor = 1;
+                _pattern.Version.Major = PatternVersions.CurrentMajorVersion;
+                _pattern.Version.Minor = PatternVersions.CurrentMinorVersion;
             }
         }
 
@@ -368,8 +368,8 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
 
             _pattern.AppendNewPinItem(pinItemName,
                                       pinGroupFormat,
-                                      (@group != null) ? @group.PinReferences.Select(x => x.Name) : null,
-                                      (@group != null) ? @group.PinReferences.Select(x => GetPinType(x.Name)).ToArray() : new PinType[] { GetPinType(pinItemName) });
+                                      (group != null) ? group.PinReferences.Select(x => x.Name) : null,
+                                      (group != null) ? group.PinReferences.Select(x => GetPinType(x.Name)).ToArray() : new PinType[] { GetPinType(pinItemName) });
 
             _edgeXForPinItems.Add(1);
             for (var i = 0; i < ((group != null) ? group.PinReferences.Length : 1); i++)
@@ -1094,11 +1094,11 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Sema
 
                 var vectorOpcode = (Scan) _vectorCommand;
                 var scanCount = vectorOpcode.ScanCount;
-                var pinstatestogroup = valueToken.Value.Length;
-                var sceanindexcurrent = ((edgeXCount*_scanIndex) + _edgeXIndex);
-                var remainingScanDataShiftsToProcess = ((edgeXCount*scanCount) - sceanindexcurrent);
-                if (pinstatestogroup > remainingScanDataShiftsToProcess
-                    || (isLast && remainingScanDataShiftsToProcess != pinstatestogroup))
+                var pinStateCount = valueToken.Value.Length;
+                var currentScanDataShiftIndex = ((edgeXCount*_scanIndex) + _edgeXIndex);
+                var remainingScanDataShiftsToProcess = ((edgeXCount*scanCount) - currentScanDataShiftIndex);
+                if (pinStateCount > remainingScanDataShiftsToProcess
+                    || (isLast && remainingScanDataShiftsToProcess != pinStateCount))
                 {
                     ThrowSemaException(
                         SemaError.WrongNumberOfPinStatesInScanChain,
