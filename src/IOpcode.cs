@@ -1,4 +1,5 @@
 using System;
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser;
 using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
@@ -60,7 +61,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// By parsing here, it forms the creation of the new instance of this opcode and returns that back.
         /// </summary>
         /// <param name="parser">The text parser that is sitting on the opcode and its parameters.</param>
-        void ParseDeclaration(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser.TextParser parser);
+        void ParseDeclaration(TextParser parser);
 
         /// <summary>
         /// Extra flags specifying additional things about this opcode.

@@ -1,3 +1,5 @@
+using System;
+
 namespace NationalInstruments.PatternBasedDigital.Model
 {
     /// <summary>
@@ -18,6 +20,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Gets the version as a <see cref="System.Version"/>.
         /// </summary>
-        System.Version AsVersion { get; }
+        Version AsVersion { get; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 
 namespace NationalInstruments.PatternBasedDigital.Model
@@ -46,31 +47,31 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>Converts the given APAL-packed version number into a .NET Version object (run-time APAL version).</summary>
         /// <param name="apalVersion">The APAL-packed version being converted.</param>
         /// <returns>Converts the given APAL-packed version number into a .NET Version object.</returns>
-        public static System.Version ApalVersionToDotNetVersion(uint apalVersion)
+        public static Version ApalVersionToDotNetVersion(uint apalVersion)
         {
             uint dotNetMajor = (apalVersion >> 24) & 0xFF;
             uint dotNetMinor = (apalVersion >> 20) & 0x0F;
             uint dotNetBuild = (apalVersion >> 16) & 0x0F;
 
-            return new System.Version((int)dotNetMajor, (int)dotNetMinor, (int)dotNetBuild);
+            return new Version((int)dotNetMajor, (int)dotNetMinor, (int)dotNetBuild);
         }
 
         /// <summary>Converts the given .NET Version object into an APAL-packed version number (run-time APAL version).</summary>
         /// <param name="version">the .NET version being converted.</param>
         /// <returns>Converts the given .NET Version object into an APAL-packed version number</returns>
-        public static uint DotNetVersionToApalVersion(System.Version version)
+        public static uint DotNetVersionToApalVersion(Version version)
         {
             if ((version.Major > 0xFF) || (version.Minor > 0x0F) || (version.Build > 0x0F))
             {
-                throw new System.ArgumentOutOfRangeException("version");
+                throw new ArgumentOutOfRangeException("version");
             }
 
-            uint apalVersion = System.Convert.ToUInt32(version.Major) << 24;
-            apalVersion |= (System.Convert.ToUInt32(version.Minor) << 20);
+            uint apalVersion = Convert.ToUInt32(version.Major) << 24;
+            apalVersion |= (Convert.ToUInt32(version.Minor) << 20);
 
             if (version.Build >= 0) // There is an optional build number
             {
-                apalVersion |= (System.Convert.ToUInt32(version.Build) << 16);
+                apalVersion |= (Convert.ToUInt32(version.Build) << 16);
             }
 
             return apalVersion;

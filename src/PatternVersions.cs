@@ -1,3 +1,5 @@
+using System;
+
 namespace NationalInstruments.PatternBasedDigital.Model
 {
     /// <summary>
@@ -18,10 +20,10 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         /// <summary>Gets the current pattern file version number.</summary>
         /// <value>The current pattern file version number.</value>
-        public static readonly System.Version Current = new System.Version((int)CurrentMajorVersion, (int)CurrentMinorVersion);
+        public static readonly Version Current = new Version((int)CurrentMajorVersion, (int)CurrentMinorVersion);
 
         /// <summary>A breaking format change which causes explicit pattern names to be exported along with signal information. By default, this is exported if at least one Subroutine name differs from the name of the pattern file generated.</summary>
         /// <value>A breaking format change which causes explicit pattern names to be exported along with signal information. By default, this is exported if at least one Subroutine name differs from the name of the pattern file generated.</value>
-        public static readonly System.Version ExplicitPatternNameExportRequired = new System.Version(1, 1);
+        public static readonly Version ExplicitPatternNameExportRequired = new Version(1, 1);
     }
 }

@@ -173,7 +173,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         {
             if (value == null || value.Length != 1)
             {
-                throw new ModelInputValidationException(string.Format(CultureInfo.InvariantCulture, (string)Properties.ErrorStrings.InvalidPinStateSymbol, value));
+                throw new ModelInputValidationException(string.Format(CultureInfo.InvariantCulture, Properties.ErrorStrings.InvalidPinStateSymbol, value));
             }
 
             return CharToPinState(value[0]);
@@ -192,7 +192,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             PinState convertedValue;
             if (!TryGetPinState(value, true, out convertedValue))
             {
-                throw new ModelInputValidationException(string.Format(CultureInfo.InvariantCulture, (string)Properties.ErrorStrings.InvalidPinStateSymbol, value));
+                throw new ModelInputValidationException(string.Format(CultureInfo.InvariantCulture, Properties.ErrorStrings.InvalidPinStateSymbol, value));
             }
 
             return convertedValue;
@@ -411,13 +411,13 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>Mapped <see cref="DigitalState"/></returns>
         public static DigitalState GetCompareStateEquivalent(PinState pinState)
         {
-            DigitalState driveState;
-            if (!IsComparePinState(pinState, true, out driveState))
+            DigitalState compareState;
+            if (!IsComparePinState(pinState, true, out compareState))
             {
                 throw new ArgumentOutOfRangeException("pinState");
             }
 
-            return driveState;
+            return compareState;
         }
 
         /// <summary>
@@ -429,8 +429,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>True if the input pin state corresponds to a compare digital state; otherwise false.</returns>
          public static bool IsComparePinState(PinState pinState, bool includeX)
         {
-            DigitalState driveState;
-            return IsComparePinState(pinState, includeX, out driveState);
+            DigitalState compareState;
+            return IsComparePinState(pinState, includeX, out compareState);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace NationalInstruments.PatternBasedDigital.Model
@@ -38,6 +39,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Pseudo encodes the version as a system (.net) version.
         /// </summary>
-        public System.Version AsVersion => new System.Version((int)Major, (int)Minor);
+        public Version AsVersion => new Version((int)Major, (int)Minor);
     }
 }

@@ -11,7 +11,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
     {
         public CaptureStart(uint opcodeValue, string waveform)
             : base(opcodeValue,
-                Compiler.FrontEnd.Lex.TokenKind.OpcodeCaptureStart,
+                TokenKind.OpcodeCaptureStart,
                 OpcodeFlags.Source | OpcodeFlags.Match,
                 0xC0004000u,
                 waveform,

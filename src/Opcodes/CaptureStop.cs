@@ -6,7 +6,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
     {
         public CaptureStop(uint opcodeValue)
             : base(opcodeValue,
-                Compiler.FrontEnd.Lex.TokenKind.OpcodeCaptureStop,
+                TokenKind.OpcodeCaptureStop,
                 OpcodeFlags.Source | OpcodeFlags.Capture | OpcodeFlags.Match,
                 0xC0008000u)
         {

@@ -1,8 +1,10 @@
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex;
+
 namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
 {
-    public class Halt : NationalInstruments.PatternBasedDigital.Model.Opcodes.Opcode
+    public class Halt : Opcode
     {
-        public Halt(uint opcodeValue) : base(opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.OpcodeHalt, OpcodeFlags.Match, 0xF000000Fu) { }
+        public Halt(uint opcodeValue) : base(opcodeValue, TokenKind.OpcodeHalt, OpcodeFlags.Match, 0xF000000Fu) { }
         public Halt() : this(0u) { }
         public static string Description { get { return null; } }
     }

@@ -1,17 +1,20 @@
+using System;
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex;
+
 namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
 {
-    public class NoOp : NationalInstruments.PatternBasedDigital.Model.Opcodes.Opcode
+    public class NoOp : Opcode
     {
-        private const NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags SupportedOpcodeFlags = NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags.Source | NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags.Capture | NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags.Match;
-        public static NationalInstruments.PatternBasedDigital.Model.Opcodes.NoOp Singleton { get; } = new NationalInstruments.PatternBasedDigital.Model.Opcodes.NoOp();
-        public NoOp(uint opcodeValue) : base(opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.OpcodeNoOp, SupportedOpcodeFlags, 0u) { }
+        private const OpcodeFlags SupportedOpcodeFlags = OpcodeFlags.Source | OpcodeFlags.Capture | OpcodeFlags.Match;
+        public static NoOp Singleton { get; } = new NoOp();
+        public NoOp(uint opcodeValue) : base(opcodeValue, TokenKind.OpcodeNoOp, SupportedOpcodeFlags, 0u) { }
         public NoOp() : this(0u) { }
-        public void AddCompatibleOpcodeFlags(NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags flagsToAdd) { AddOpcodeFlags(flagsToAdd & SupportedOpcodeFlags); }
-        public override void AddOpcodeFlags(NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags flagsToAdd)
+        public void AddCompatibleOpcodeFlags(OpcodeFlags flagsToAdd) { AddOpcodeFlags(flagsToAdd & SupportedOpcodeFlags); }
+        public override void AddOpcodeFlags(OpcodeFlags flagsToAdd)
         {
             if (ReferenceEquals(this, Singleton))
             {
-                throw new System.InvalidOperationException();
+                throw new InvalidOperationException();
             }
             base.AddOpcodeFlags(flagsToAdd);
         }

@@ -1,27 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd;
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex;
+using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser;
+using NationalInstruments.PatternBasedDigital.Model.Resources;
+
 namespace NationalInstruments.PatternBasedDigital.Model.Opcodes
 {
-    public class Scan : NationalInstruments.PatternBasedDigital.Model.Opcodes.Opcode
+    public class Scan : Opcode
     {
         public int ScanCount { get; private set; } = -1;
-        public Scan(uint opcodeValue) : base(opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.OpcodeScan, OpcodeFlags.None, 0xF0000002u) { }
+        public Scan(uint opcodeValue) : base(opcodeValue, TokenKind.OpcodeScan, OpcodeFlags.None, 0xF0000002u) { }
         public Scan() : this(0u) { }
-        protected override string ArgumentsAsString() { return ScanCount.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        protected override string ArgumentsAsString() { return ScanCount.ToString(CultureInfo.InvariantCulture); }
         public void UpdateScanCountFromModel(int scanCount)
         {
             if (scanCount <= 0)
             {
-                throw new System.ArgumentOutOfRangeException(nameof(scanCount));
+                throw new ArgumentOutOfRangeException(nameof(scanCount));
             }
             ScanCount = scanCount;
         }
-        public static string Description { get { return "(" + NationalInstruments.PatternBasedDigital.Model.Resources.LocalizedStrings.OpcodeNumericArgument + ")"; } }
-        public override void ParseDeclaration(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser.TextParser parser)
+        public static string Description { get { return "(" + LocalizedStrings.OpcodeNumericArgument + ")"; } }
+        public override void ParseDeclaration(TextParser parser)
         {
-            System.Collections.Generic.IList<NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token> arguments = parser.ParseOpcodeArgumentListWithSpecificTokenTypesForEachArgument(new[] { NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.DecimalNumber });
+            IList<Token> arguments = parser.ParseOpcodeArgumentListWithSpecificTokenTypesForEachArgument(new[] { TokenKind.DecimalNumber });
             int scanCount;
-            if (!int.TryParse(arguments[0].Value, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out scanCount) || scanCount <= 0)
+            if (!int.TryParse(arguments[0].Value, NumberStyles.None, CultureInfo.InvariantCulture, out scanCount) || scanCount <= 0)
             {
-                parser.SemanticAnalyzer.ThrowSemaException(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.SemaError.InvalidScanLength, arguments[0].Location, new object[] { arguments[0].Value });
+                parser.SemanticAnalyzer.ThrowSemaException(SemaError.InvalidScanLength, arguments[0].Location, arguments[0].Value);
             }
             ScanCount = scanCount;
         }

@@ -1,15 +1,24 @@
 namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
 {
-    public abstract class BitFlagsBase : NationalInstruments.PatternBasedDigital.Model.Opcodes.Opcode
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Linq;
+    using Compiler.FrontEnd;
+    using Compiler.FrontEnd.Lex;
+    using Compiler.FrontEnd.Parser;
+    using Properties;
+
+    public abstract class BitFlagsBase : Opcode
     {
-        private readonly NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind _bitFlagTokenKind;
+        private readonly TokenKind _bitFlagTokenKind;
         private readonly ushort _bitFlagsPosition;
         private readonly ushort _numFlags;
         private readonly uint _bitFlagsMask;
-        private readonly System.Func<ushort, string> _flagIndexToTokenName;
-        private readonly System.Func<string, ushort> _tokenNameToFlagIndex;
+        private readonly Func<ushort, string> _flagIndexToTokenName;
+        private readonly Func<string, ushort> _tokenNameToFlagIndex;
         private uint _opcodeBits;
-        protected BitFlagsBase(uint opcodeValue, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind tokenKind, NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeFlags supportedFlags, uint additionalOpcodeBits, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind bitFlagTokenKind, ushort bitFlagsPosition, ushort numFlags, System.Func<ushort, string> flagIndexToTokenName, System.Func<string, ushort> tokenNameToFlagIndex) : base(opcodeValue, tokenKind, supportedFlags, additionalOpcodeBits)
+        protected BitFlagsBase(uint opcodeValue, TokenKind tokenKind, OpcodeFlags supportedFlags, uint additionalOpcodeBits, TokenKind bitFlagTokenKind, ushort bitFlagsPosition, ushort numFlags, Func<ushort, string> flagIndexToTokenName, Func<string, ushort> tokenNameToFlagIndex) : base(opcodeValue, tokenKind, supportedFlags, additionalOpcodeBits)
         {
             _bitFlagTokenKind = bitFlagTokenKind;
             _bitFlagsPosition = bitFlagsPosition;
@@ -26,7 +35,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
         {
             return 1u << (_bitFlagsPosition + flagIndex);
         }
-        private System.Collections.Generic.IEnumerable<ushort> GetSetBitFlags()
+        private IEnumerable<ushort> GetSetBitFlags()
         {
             for (ushort flagIndex = 0; flagIndex < _numFlags; flagIndex++)
             {
@@ -36,27 +45,27 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
                 }
             }
         }
-        protected override string ArgumentsAsString() { return string.Join(", ", System.Linq.Enumerable.Select(GetSetBitFlags(), _flagIndexToTokenName)); }
-        public override uint AsBitsAndTarget(out string target, out NationalInstruments.PatternBasedDigital.Model.Opcodes.OpcodeTargetReferenceType targetReferenceType) { return base.AsBitsAndTarget(out target, out targetReferenceType) | _opcodeBits; }
-        public bool HasAnySetBitFlags() { return System.Linq.Enumerable.Any(GetSetBitFlags()); }
-        public override void ParseDeclaration(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser.TextParser parser)
+        protected override string ArgumentsAsString() { return string.Join(", ", GetSetBitFlags().Select(_flagIndexToTokenName)); }
+        public override uint AsBitsAndTarget(out string target, out OpcodeTargetReferenceType targetReferenceType) { return base.AsBitsAndTarget(out target, out targetReferenceType) | _opcodeBits; }
+        public bool HasAnySetBitFlags() { return GetSetBitFlags().Any(); }
+        public override void ParseDeclaration(TextParser parser)
         {
-            System.Collections.Generic.List<NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token> flagTokens = new System.Collections.Generic.List<NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token>(_numFlags);
-            NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token opcodeToken = parser.CurrentToken;
-            parser.ConsumeAndExpectToken(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.SymbolLeftParenthesis);
-            parser.ParseCommaDelimitedTokenList(flagTokens, _bitFlagTokenKind, NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind.SymbolRightParenthesis, opcodeToken);
+            List<Token> flagTokens = new List<Token>(_numFlags);
+            Token opcodeToken = parser.CurrentToken;
+            parser.ConsumeAndExpectToken(TokenKind.SymbolLeftParenthesis);
+            parser.ParseCommaDelimitedTokenList(flagTokens, _bitFlagTokenKind, TokenKind.SymbolRightParenthesis, opcodeToken);
             _opcodeBits &= ~_bitFlagsMask;
-            foreach (NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token flagToken in flagTokens)
+            foreach (Token flagToken in flagTokens)
             {
                 uint flagMask = GetBitMaskForBitFlag(_tokenNameToFlagIndex(flagToken.Value));
                 if ((_opcodeBits & flagMask) != 0u)
                 {
-                    string message = string.Format(System.Globalization.CultureInfo.InvariantCulture, NationalInstruments.PatternBasedDigital.Model.Properties.ErrorStrings.DuplicateCommandArgument, flagToken.Value);
-                    parser.SemanticAnalyzer.ThrowSemaException(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.SemaError.InvalidCommandArgumentFromModel, flagToken.Location, new object[] { flagToken.Value, message });
+                    string message = string.Format(CultureInfo.InvariantCulture, ErrorStrings.DuplicateCommandArgument, flagToken.Value);
+                    parser.SemanticAnalyzer.ThrowSemaException(SemaError.InvalidCommandArgumentFromModel, flagToken.Location, flagToken.Value, message);
                 }
                 _opcodeBits |= flagMask;
             }
         }
-        protected static string GetDescription(NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.TokenKind bitFlagTokenKind) { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0}, [{0}] ...)", NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex.Token.GetTokenName(bitFlagTokenKind)); }
+        protected static string GetDescription(TokenKind bitFlagTokenKind) { return string.Format(CultureInfo.InvariantCulture, "({0}, [{0}] ...)", Token.GetTokenName(bitFlagTokenKind)); }
     }
 }

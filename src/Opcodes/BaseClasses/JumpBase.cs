@@ -70,9 +70,9 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
                 case 0x70000u:
                     return OpcodeLiterals.MakeTriggerLiteral(3);
                 case 0x80000u:
-                    return "matched";
+                    return OpcodeLiterals.Matched;
                 case 0x90000u:
-                    return "failed";
+                    return OpcodeLiterals.Failed;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(jumpCondition));
             }
@@ -117,7 +117,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
         public override void ParseDeclaration(TextParser parser)
         {
             // Save the start of the declaration for potential error reporting
-            Token arg1 = parser.CurrentToken;
+            Token opcodeToken = parser.CurrentToken;
 
 
             // Argument Parsing
@@ -133,28 +133,28 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
                     parser.ConsumeToken();
                 }
 
-                Token arg2 = parser.CurrentToken;
-                if (arg2.Is(TokenKind.Trigger))
+                Token conditionToken = parser.CurrentToken;
+                if (conditionToken.Is(TokenKind.Trigger))
                 {
-                    uint triggerValue = OpcodeLiterals.GetTriggerValue(arg2.Value);
+                    uint triggerValue = OpcodeLiterals.GetTriggerValue(conditionToken.Value);
                     _opcodeBits |= 0x40000u | (triggerValue << 16);
                 }
-                else if (arg2.Is(TokenKind.SeqFlag))
+                else if (conditionToken.Is(TokenKind.SeqFlag))
                 {
-                    uint seqFlagValue = OpcodeLiterals.GetSeqFlagValue(arg2.Value);
+                    uint seqFlagValue = OpcodeLiterals.GetSeqFlagValue(conditionToken.Value);
                     _opcodeBits |= seqFlagValue << 16;
                 }
-                else if (arg2.Is(TokenKind.OpcodeArgMatched))
+                else if (conditionToken.Is(TokenKind.OpcodeArgMatched))
                 {
                     _opcodeBits |= 0x80000u;
                 }
-                else if (arg2.Is(TokenKind.OpcodeArgFailed))
+                else if (conditionToken.Is(TokenKind.OpcodeArgFailed))
                 {
                     _opcodeBits |= 0x90000u;
                 }
                 else
                 {
-                    parser.ThrowInvalidCommandArgumentException(arg2, arg1,
+                    parser.ThrowInvalidCommandArgumentException(conditionToken, opcodeToken,
                         $"{Token.GetTokenName(TokenKind.Trigger)}, {Token.GetTokenName(TokenKind.SeqFlag)}, {Token.GetTokenName(TokenKind.OpcodeArgMatched)}, or {Token.GetTokenName(TokenKind.OpcodeArgFailed)}");
                 }
 
@@ -162,13 +162,13 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
                 parser.ConsumeToken();
             }
 
-            Token arg3 = parser.CurrentToken;
-            if (!arg3.Is(TokenKind.Identifier))
+            Token labelToken = parser.CurrentToken;
+            if (!labelToken.Is(TokenKind.Identifier))
             {
-                parser.ThrowInvalidCommandArgumentException(arg3, arg1, Token.GetTokenName(TokenKind.Identifier));
+                parser.ThrowInvalidCommandArgumentException(labelToken, opcodeToken, Token.GetTokenName(TokenKind.Identifier));
             }
-            parser.SemanticAnalyzer.CheckCommandLabelReference(arg3);
-            Target = arg3.Value;
+            parser.SemanticAnalyzer.CheckCommandLabelReference(labelToken);
+            Target = labelToken.Value;
 
             parser.ConsumeAndExpectToken(TokenKind.SymbolRightParenthesis);
         }

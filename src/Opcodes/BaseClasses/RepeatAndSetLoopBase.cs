@@ -68,7 +68,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
         public override void ParseDeclaration(TextParser parser)
         {
             // Save the start of the declaration for potential error reporting
-            Token arg1 = parser.CurrentToken;
+            Token opcodeToken = parser.CurrentToken;
 
             // Argument Parsing
             parser.ConsumeAndExpectToken(TokenKind.SymbolLeftParenthesis);
@@ -84,25 +84,25 @@ namespace NationalInstruments.PatternBasedDigital.Model.Opcodes.BaseClasses
                 _opcodeBits &= ~(0xFFFFu);
             }
 
-            Token arg2 = parser.CurrentToken;
-            if (arg2.Is(TokenKind.Register))
+            Token countToken = parser.CurrentToken;
+            if (countToken.Is(TokenKind.Register))
             {
-                _opcodeBits |= 0x80000u | OpcodeLiterals.GetRegisterValue(arg2.Value);
+                _opcodeBits |= 0x80000u | OpcodeLiterals.GetRegisterValue(countToken.Value);
             }
-            else if (arg2.Is(TokenKind.DecimalNumber))
+            else if (countToken.Is(TokenKind.DecimalNumber))
             {
-                // arg2.Value Should be a valid value between 1 and 65535
+                // countToken.Value Should be a valid value between 1 and 65535
                 // Parse the number and set the bits
                 ushort repeatCount;
-                if (!ushort.TryParse(arg2.Value, NumberStyles.None, CultureInfo.InvariantCulture, out repeatCount) || repeatCount == 0)
+                if (!ushort.TryParse(countToken.Value, NumberStyles.None, CultureInfo.InvariantCulture, out repeatCount) || repeatCount == 0)
                 {
-                    parser.SemanticAnalyzer.ThrowSemaException(SemaError.InvalidRepeatCount, arg2.Location);
+                    parser.SemanticAnalyzer.ThrowSemaException(SemaError.InvalidRepeatCount, countToken.Location);
                 }
                 _opcodeBits |= repeatCount;
             }
             else
             {
-                parser.ThrowInvalidCommandArgumentException(arg2, arg1, string.Format(
+                parser.ThrowInvalidCommandArgumentException(countToken, opcodeToken, string.Format(
                     CultureInfo.CurrentCulture,
                     LocalizedStrings.OrListTwoItems,
                     Token.GetTokenName(TokenKind.Register),
