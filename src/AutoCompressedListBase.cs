@@ -240,7 +240,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             if (Count - index < count)
                 throw new ArgumentException();
 
-            using (var list = enumerable.GetEnumerator())
+            using (var enumerator = enumerable.GetEnumerator())
             {
                 var countSet = 0;
                 while (countSet < count)
@@ -251,10 +251,10 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
                     for (int i = 0; i < countInChunk; i++)
                     {
-                        if (!list.MoveNext())
+                        if (!enumerator.MoveNext())
                             throw new ArgumentOutOfRangeException(nameof(count));
 
-                        chunk.UncompressedData[indexInChunk++] = list.Current;
+                        chunk.UncompressedData[indexInChunk++] = enumerator.Current;
                     }
 
                     countSet += countInChunk;
@@ -373,7 +373,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 throw new InvalidOperationException("Max list size exceeded");
             }
 
-            using (var list = enumerable.GetEnumerator())
+            using (var enumerator = enumerable.GetEnumerator())
             {
                 var countChecked = 0;
                 while (countChecked < count)
@@ -383,7 +383,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                     var chunkCountToSet = Math.Min(_maximumItemsPerChunk, count - countChecked);
                     chunk.UncompressedData.InsertRange(
                         indexInChunk,
-                        EnumerateToList(list, chunkCountToSet));
+                        EnumerateToList(enumerator, chunkCountToSet));
                     UpdateStartIndicesStartingAt(chunk.ChunkIndex + 1);
                     SplitChunkIfNeeded(chunk);
                     countChecked += chunkCountToSet;
@@ -716,11 +716,11 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
             if (ReferenceEquals(_mostRecentlyUsedChunk, chunk))
             {
-                var lastChunk = _recentlyUsedChunks.Count - 1;
+                var lastChunkIndex = _recentlyUsedChunks.Count - 1;
 
-                if (lastChunk >= 0)
+                if (lastChunkIndex >= 0)
                 {
-                    _mostRecentlyUsedChunk = _recentlyUsedChunks[lastChunk];
+                    _mostRecentlyUsedChunk = _recentlyUsedChunks[lastChunkIndex];
                     _isMostRecentlyUsedChunkLast = _mostRecentlyUsedChunk.ChunkIndex == _chunks.Count - 1;
                 }
                 else

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -34,8 +35,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             get
             {
                 BoundsCheck(index);
-                var result = _parentList[index + StartIndex];
-                return result;
+                return _parentList[index + StartIndex];
             }
             set
             {
@@ -125,7 +125,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         }
 
         public IEnumerator<T> GetEnumerator() { return new AutoCompressedListSliceEnumerator(this); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
         class AutoCompressedListSliceEnumerator : IEnumerator<T>
         {
             readonly AutoCompressedListSlice<T> _list;
@@ -160,7 +160,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             }
 
             public T Current { get { return _current; } }
-            object System.Collections.IEnumerator.Current { get { return Current; } }
+            object IEnumerator.Current { get { return Current; } }
         }
     }
 }

@@ -6,7 +6,7 @@ using NationalInstruments.PatternBasedDigital.Model.Opcodes;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
-    // This is an in-memory representation of a .specpat file's opcode section.
+    // This is an in-memory representation of a .digipat file's opcode section.
     // There's no need to hurry this to be a NotifyingObject. We can just do
     // UI notification at the level of PatternDocument.
     internal class PatternCommandList
@@ -48,18 +48,18 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 var capturedChannelsMask = opcodeBits & 0x000f_0000u;
                 if (capturedChannelsMask >= 1 << 18 && capturedChannelsMask <= 0x7_0000)
                 {
-                    minDriverVersion = 0x1300_0000u;
-                    minEditorVersion = 0x1300_0000u;
-                    downgradeWarningVersion = 0x1300_0000u;
+                    minDriverVersion = PatternVersionRequirements.Version_19_0;
+                    minEditorVersion = PatternVersionRequirements.Version_19_0;
+                    downgradeWarningVersion = PatternVersionRequirements.Version_19_0;
                 }
             }
             else if (opcodeValue == 0x9000_0000u)
             {
                 if ((opcodeBits & 0x4_0000u) != 0)
                 {
-                    minDriverVersion = 0x1300_0000u;
-                    minEditorVersion = 0x1300_0000u;
-                    downgradeWarningVersion = 0x1300_0000u;
+                    minDriverVersion = PatternVersionRequirements.Version_19_0;
+                    minEditorVersion = PatternVersionRequirements.Version_19_0;
+                    downgradeWarningVersion = PatternVersionRequirements.Version_19_0;
                 }
             }
             else if (opcodeValue == 0xf000_0000u)
@@ -67,14 +67,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 switch (opcodeBits & 0x0000_000fu)
                 {
                     case 1:
-                        minDriverVersion = 0x1200_0000u;
-                        minEditorVersion = 0x1200_0000u;
-                        downgradeWarningVersion = 0x1200_0000u;
+                        minDriverVersion = PatternVersionRequirements.Version_18_0;
+                        minEditorVersion = PatternVersionRequirements.Version_18_0;
+                        downgradeWarningVersion = PatternVersionRequirements.Version_18_0;
                         break;
                     case 2:
-                        minDriverVersion = 0x1300_0000u;
-                        minEditorVersion = 0x1300_0000u;
-                        downgradeWarningVersion = 0x1300_0000u;
+                        minDriverVersion = PatternVersionRequirements.Version_19_0;
+                        minEditorVersion = PatternVersionRequirements.Version_19_0;
+                        downgradeWarningVersion = PatternVersionRequirements.Version_19_0;
                         break;
                     default:
                         break;
@@ -211,7 +211,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
 		public void InsertRange(int vectorIndex, int count)
 		{
-			Insert(vectorIndex, 0, null, 0, count);
+			Insert(vectorIndex, 0, null, OpcodeTargetReferenceType.None, count);
 		}
 
 		public void Add(IOpcode command)

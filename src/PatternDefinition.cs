@@ -233,23 +233,23 @@ namespace NationalInstruments.PatternBasedDigital.Model
         public void GetMinimumCompatibleVersions(out uint minDriverVersion, out uint minEditorVersion, out uint downgradeWarningOnSaveVersion)
         {
             bool hasScanPin = Enumerable.Range(0, PinCount).Any(IsScanPin);
-            if (HasScanVector | hasScanPin)
+            if (HasScanVector || hasScanPin)
             {
-                minDriverVersion = 0x13000000u;
-                minEditorVersion = 0x13000000u;
-                downgradeWarningOnSaveVersion = 0x13000000u;
+                minDriverVersion = PatternVersionRequirements.Version_19_0;
+                minEditorVersion = PatternVersionRequirements.Version_19_0;
+                downgradeWarningOnSaveVersion = PatternVersionRequirements.Version_19_0;
             }
             else if (MaxEdgeMultiplierUsed > 1)
             {
-                minDriverVersion = 0x12000000u;
-                minEditorVersion = 0x12000000u;
-                downgradeWarningOnSaveVersion = 0x12000000u;
+                minDriverVersion = PatternVersionRequirements.Version_18_0;
+                minEditorVersion = PatternVersionRequirements.Version_18_0;
+                downgradeWarningOnSaveVersion = PatternVersionRequirements.Version_18_0;
             }
             else
             {
-                minDriverVersion = 0x01000000u;
-                minEditorVersion = 0x01000000u;
-                downgradeWarningOnSaveVersion = 0x11100000u;
+                minDriverVersion = PatternVersionRequirements.Version_1_0;
+                minEditorVersion = PatternVersionRequirements.Version_1_0;
+                downgradeWarningOnSaveVersion = PatternVersionRequirements.Version_17_1;
             }
 
             var (opcodeMinDriverVersion, opcodeMinEditorVersion, opcodeDowngradeWarningOnSaveVersion) = _vectors.GetOpcodeMinimumCompatibleVersions();
@@ -261,7 +261,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Gets whether the pattern was loaded from a file format version newer than the current one.
         /// </summary>
-        public bool LoadedFromNewerFileFormatVersionThanCurrent => Version.Major > 1u || (Version.Major == 1u && Version.Minor > 1u);
+        public bool LoadedFromNewerFileFormatVersionThanCurrent => Version.Major > PatternVersions.CurrentMajorVersion || (Version.Major == PatternVersions.CurrentMajorVersion && Version.Minor > PatternVersions.CurrentMinorVersion);
 
         /// <summary>
         /// Gets whether saving should warn about downgrading the file format version.
@@ -272,7 +272,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             {
                 if (DowngradeWarningOnSaveVersion.HasValue)
                 {
-                    return DowngradeWarningOnSaveVersion.Value >= 0x15800000u;
+                    return DowngradeWarningOnSaveVersion.Value >= PatternVersionRequirements.Version_21_8;
                 }
                 return false;
             }
@@ -283,8 +283,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public void RevertVersionToCurrent()
         {
-            Version.Major = 1u;
-            Version.Minor = 1u;
+            Version.Major = PatternVersions.CurrentMajorVersion;
+            Version.Minor = PatternVersions.CurrentMinorVersion;
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public void ClearAllData()
         {
-            Version = new VersionDeclaration(1u, 1u);
+            Version = new VersionDeclaration(PatternVersions.CurrentMajorVersion, PatternVersions.CurrentMinorVersion);
             _pinData = new VectorPinData();
             _vectors = new VectorDataList(OnTimeSetsChanged);
             _labelDictionary = new PatternLabelDictionary();
@@ -374,7 +374,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             if (declaration.AsString != newDeclaration.AsString)
             {
                 var oldDeclaration = declaration;
-                propertySetter((Declaration)newDeclaration);
+                propertySetter(newDeclaration);
                 if (!_disableTransactionEnlisting)
                 {
                     TransactionRecruiter.EnlistNonPersistedElementChange(this, declarationName + "_DummyProperty", oldDeclaration, newDeclaration,
@@ -1373,8 +1373,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public PinItem AppendNewPinItem(string name, PinGroupFormat format, IEnumerable<string> pinGroupPinItems = null, IEnumerable<PinType> pinTypes = null)
         {
-            var index = _pinData.PinItems.Count;
-            return InsertNewPinItem(name, index, format, pinGroupPinItems, pinTypes);
+            return InsertNewPinItem(name, _pinData.PinItems.Count, format, pinGroupPinItems, pinTypes);
         }
 
         /// <summary>
@@ -1748,8 +1747,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
                         byte byt = 0;
                         if (base2bufferIndex < bytes.Length)
                             byt = bytes[base2bufferIndex];
-                        bool bTrue = (byt & mask) != 0;
-                        pinStates[j] = bTrue ? (isDriveValue ? PinState._1 : PinState.H) : (isDriveValue ? PinState._0 : PinState.L);
+                        bool isBitSet = (byt & mask) != 0;
+                        pinStates[j] = isBitSet ? (isDriveValue ? PinState._1 : PinState.H) : (isDriveValue ? PinState._0 : PinState.L);
                     }
                 }
                 else
@@ -1821,7 +1820,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
                 // If any of the pin states changed to/from the "unused" value, we need to invalidate the overlayed HRAM info because
                 // this may change which pins are REALLY used in the pattern for the purpose of mapping. See bug ID CAR 150778
-                if (oldPinStateValues.Zip(newPinStateValues, (oldPinState, newPinState) => !(oldPinState == PinState.Unused) != !(newPinState == PinState.Unused)).Any(x => x))
+                if (oldPinStateValues.Zip(newPinStateValues, (oldPinState, newPinState) => (oldPinState != PinState.Unused) != (newPinState != PinState.Unused)).Any(x => x))
                 {
                     InvalidateHRAMInfo();
                 }
@@ -1911,7 +1910,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
                 // If any of the pin states changed to/from the "unused" value, we need to invalidate the overlayed HRAM info because
                 // this may change which pins are REALLY used in the pattern for the purpose of mapping. See bug ID CAR 150778
-                if (!(oldPinStateValue == PinState.Unused) != !(newPinStateValue == PinState.Unused))
+                if ((oldPinStateValue != PinState.Unused) != (newPinStateValue != PinState.Unused))
                 {
                     InvalidateHRAMInfo();
                 }
@@ -2009,14 +2008,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
         private bool IsPinStateFailure(BurstResult burstResult, int burstResultsIndex, PinStateLocation pinStateLocation, out PinState actual)
         {
             var pinName = _pinData.GetPinName(pinStateLocation.PinIndex);
-            bool opcodeFlagSet = ((uint)GetVectorCommand(pinStateLocation.VectorIndex).Flags & 0x200000u) != 0;
+            bool hasMatchOpcodeFlag = (GetVectorCommand(pinStateLocation.VectorIndex).Flags & OpcodeFlags.Match) != 0;
             actual = burstResult.GetActualHRAMPinStateForPin(burstResultsIndex, pinName, pinStateLocation.EdgeXIndex);
             var expected = _pinData.GetPinState(pinStateLocation);
             if (expected == PinState.PreviousValue || expected == PinState.E)
             {
                 expected = burstResult.GetExpectedHRAMPinStateForPin(burstResultsIndex, pinName, pinStateLocation.EdgeXIndex);
             }
-            return BurstResult.IsPinStateFailure(expected, actual, burstResult.ComparesMaskedOnPin(pinName), opcodeFlagSet);
+            return BurstResult.IsPinStateFailure(expected, actual, burstResult.ComparesMaskedOnPin(pinName), hasMatchOpcodeFlag);
         }
 
         /// Sets the pin state overlayed HRAM expected/actual data and failure annotations, optionally replacing the previously overlayed HRAM data.
@@ -2036,7 +2035,6 @@ namespace NationalInstruments.PatternBasedDigital.Model
                     _vectorIndicesWithFailuresInSortedOrder = new List<VectorIndexAndScanIndex>();
 
                     // Start with 0 failures for each pin. If we mapped a pin, we set its count after the initial reset.
-                    int numPins;
                     for (ushort pinIndex = 0; pinIndex < _pinData.PinCount; ++pinIndex)
                     {
                         int burstPinIndex;
@@ -2053,7 +2051,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                         _pinData.GetPerPinData(pinIndex).HRAMFailureCount = 0;
                     }
 
-                    numPins = _pinData.PinCount;
+                    int numPins = _pinData.PinCount;
 
                     // The key for the dictionary is the vector key and scan index, and points to one or more burst result indices. We do this so we can
                     // deal quickly with potentially identical vectors (because of labeled subroutines/multi-instance.) Usually there will be one
@@ -2380,8 +2378,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 {
                     // In the case of learning the pin state and the containing vector has a scan pin and the active pin is not a scan pin it means that the scan index is meaningless.
                     // For such pins the pin state at the scan template (scan index -1) is set.
-                    bool scanPinLearn = (pinStateModification.PinStateLocation.ScanIndex >= 0 && !IsScanPin(pinStateModification.PinStateLocation.PinIndex));
-                    var pinStateLocation = new PinStateLocation(pinStateModification.PinStateLocation.VectorIndex, scanPinLearn ? -1 : pinStateModification.PinStateLocation.ScanIndex, pinStateModification.PinStateLocation.EdgeXIndex, pinStateModification.PinStateLocation.PinIndex);
+                    bool learnAtScanTemplate = (pinStateModification.PinStateLocation.ScanIndex >= 0 && !IsScanPin(pinStateModification.PinStateLocation.PinIndex));
+                    var pinStateLocation = new PinStateLocation(pinStateModification.PinStateLocation.VectorIndex, learnAtScanTemplate ? -1 : pinStateModification.PinStateLocation.ScanIndex, pinStateModification.PinStateLocation.EdgeXIndex, pinStateModification.PinStateLocation.PinIndex);
                     SetPinState(pinStateLocation, rollback ? pinStateModification.OldPinState : pinStateModification.NewPinState);
                 }
 
@@ -2985,7 +2983,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         public string GetVectorTimeSet(int vectorIndex)
         {
             var reference = _vectors.GetTimeSetReference(vectorIndex);
-            return reference != null ? reference.Name : "-";
+            return reference != null ? reference.Name : VectorDataList.DashTimeSetName;
         }
 
         /// <summary>
@@ -3039,8 +3037,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public string GetVectorComment(int vectorIndex, int edgeXIndex)
         {
-            string result = _vectors.GetComment(vectorIndex, edgeXIndex);
-            return result ?? string.Empty;
+            return _vectors.GetComment(vectorIndex, edgeXIndex) ?? string.Empty;
         }
 
         /// <summary>

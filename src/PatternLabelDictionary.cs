@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using NationalInstruments.Core;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
@@ -8,14 +9,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
         protected override void OnAdded(long key, string value)
         {
             bool doesNotAlreadyContainLabel = _labelsInUse.Add(value);
-            Core.Log.Assert(463738794, doesNotAlreadyContainLabel,
+            Log.Assert(463738794, doesNotAlreadyContainLabel,
                 "Duplicate labels are not allowed. Somehow we got the same label added twice.");
         }
 
         protected override void OnRemove(long key, string value)
         {
             bool wasRemoved = _labelsInUse.Remove(value);
-            Core.Log.Assert(3604975667, wasRemoved,
+            Log.Assert(3604975667, wasRemoved,
                 "PatternLabelDictionary somehow got into a bad state.");
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using NationalInstruments.Core;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
@@ -850,7 +851,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 block.RemoveVectors(blockVectorIndex, vectorCountToRemove);
                 UpdateStartIndices(blockIndex + 1);
 
-                CleanupChunkIfTooSmallOrEmpty(blockIndex);
+                CleanupBlockIfTooSmallOrEmpty(blockIndex);
 
                 remainingCountToRemove -= vectorCountToRemove;
             }
@@ -939,7 +940,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         private void RemoveBlock(int blockIndex)
         {
-            Core.Log.Assert(0, _blocks[blockIndex].BlockVectorCount == 0,
+            Log.Assert(0, _blocks[blockIndex].BlockVectorCount == 0,
                 "AutoCompressedListSlice<BlockVector> relies on all items being removed from a block before the block is removed.");
 
             _blocks.RemoveAt(blockIndex);
@@ -953,7 +954,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             }
         }
 
-        private void CleanupChunkIfTooSmallOrEmpty(int blockIndex)
+        private void CleanupBlockIfTooSmallOrEmpty(int blockIndex)
         {
             var block = _blocks[blockIndex];
 

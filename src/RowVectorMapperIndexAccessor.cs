@@ -122,13 +122,13 @@ namespace NationalInstruments.PatternBasedDigital.Model
 				return;
 			}
 			int currentStartIndex = listIndexToBeginUpdate > 0 ? GetNextStartIndex(list[listIndexToBeginUpdate - 1]) : 0;
-			for (int iterator = listIndexToBeginUpdate; iterator < list.Count; iterator++)
+			for (int listIndex = listIndexToBeginUpdate; listIndex < list.Count; listIndex++)
 			{
-				var updatedItem = _startIndexUpdater(list[iterator], currentStartIndex);
+				var updatedItem = _startIndexUpdater(list[listIndex], currentStartIndex);
 				// We have to do this since the new struct value is a copy of what's in the list.
 				if (ItemIsValueType)
 				{
-					list[iterator] = updatedItem;
+					list[listIndex] = updatedItem;
 				}
 				currentStartIndex += GetCount(updatedItem);
 			}

@@ -113,18 +113,17 @@ namespace NationalInstruments.PatternBasedDigital.Model
 		{
             if (vectorIndex < 0 || vectorIndex >= Count)
                 throw new ArgumentOutOfRangeException(nameof(vectorIndex));
-            if (edgeXIndex < 0 || edgeXIndex >= 2)
+            if (edgeXIndex < 0 || edgeXIndex >= VectorPinData.MaxEdgeX)
                 throw new ArgumentOutOfRangeException(nameof(edgeXIndex));
 
             int commentIndex = GetCommentIndex(vectorIndex, edgeXIndex);
-            var resultComment = _comments[commentIndex];
-			return resultComment;
+			return _comments[commentIndex];
 		}
 
         public IList<string> GetVectorComments(int vectorIndex)
         {
             IList<string> result = new List<string>();
-            for (int edgeXIndex = 0; edgeXIndex < 2; ++edgeXIndex)
+            for (int edgeXIndex = 0; edgeXIndex < VectorPinData.MaxEdgeX; ++edgeXIndex)
             {
                 result.Add(GetComment(vectorIndex, edgeXIndex));
             }
@@ -142,7 +141,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 		{
             if (vectorIndex < 0 || vectorIndex >= Count)
                 throw new ArgumentOutOfRangeException(nameof(vectorIndex));
-            if (edgeXIndex < 0 || edgeXIndex >= 2)
+            if (edgeXIndex < 0 || edgeXIndex >= VectorPinData.MaxEdgeX)
                 throw new ArgumentOutOfRangeException(nameof(edgeXIndex));
 
             int commentIndex = GetCommentIndex(vectorIndex, edgeXIndex);
@@ -151,8 +150,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         public void SetComment(int vectorIndex, IList<string> comments)
         {
-            Log.Assert(0, comments.Count == 2, "Wrong number of comments.");
-            for (int indexOfEdgeX = 0; indexOfEdgeX < 2; ++indexOfEdgeX)
+            Log.Assert(0, comments.Count == VectorPinData.MaxEdgeX, "Wrong number of comments.");
+            for (int indexOfEdgeX = 0; indexOfEdgeX < VectorPinData.MaxEdgeX; ++indexOfEdgeX)
             {
                 SetComment(vectorIndex, indexOfEdgeX, comments[indexOfEdgeX]);
             }
@@ -195,7 +194,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 	    {
 		    _timeSetKeys.Add(0);
 		    _vectorKeys.Add(_nextVectorKey++);
-		    for (int i = 0; i < 2; i++)
+		    for (int i = 0; i < VectorPinData.MaxEdgeX; i++)
 		    {
 				_comments.Add(null);
 		    }
@@ -227,7 +226,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             {
                 _timeSetKeys.Insert(vectorIndex, 0);
                 _vectorKeys.Insert(vectorIndex, _nextVectorKey++);
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < VectorPinData.MaxEdgeX; i++)
                 {
                     int index = GetCommentIndex(vectorIndex, i);
                     _comments.Insert(index, null);
@@ -241,7 +240,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 _nextVectorKey += count;
 
                 int index = GetCommentIndex(vectorIndex, 0);
-                _comments.InsertRepeatedValue(index, null, 2 * count);
+                _comments.InsertRepeatedValue(index, null, VectorPinData.MaxEdgeX * count);
                 _opcodes.InsertRange(vectorIndex, count);
             }
         }
@@ -254,7 +253,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 		    }
 		    _timeSetKeys.Insert(vectorIndex, 0);
 		    _vectorKeys.Insert(vectorIndex, vectorKey);
-		    for (int i = 0; i < 2; i++)
+		    for (int i = 0; i < VectorPinData.MaxEdgeX; i++)
 		    {
 			    int index = GetCommentIndex(vectorIndex, i);
 			    _comments.Insert(index, null);
@@ -305,7 +304,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 		    _timeSetKeys.RemoveRange(vectorIndex, count);
 		    _vectorKeys.RemoveRange(vectorIndex, count);
             int commentIndex = GetCommentIndex(vectorIndex, 0);
-		    _comments.RemoveRange(commentIndex, 2 * count);
+		    _comments.RemoveRange(commentIndex, VectorPinData.MaxEdgeX * count);
 		    _opcodes.RemoveRange(vectorIndex, count);
 		}
 
@@ -313,7 +312,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         private int GetCommentIndex(int vectorIndex, int edgeXIndex)
         {
-            return 2 * vectorIndex + edgeXIndex;
+            return VectorPinData.MaxEdgeX * vectorIndex + edgeXIndex;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Numerics;
 using NationalInstruments.Core;
 using NationalInstruments.PatternBasedDigital.Model.Properties;
+using NationalInstruments.PatternBasedDigital.Model.Resources;
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
@@ -479,8 +480,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
                         {
                             for (int edgeXIndex = 0; edgeXIndex < displayEdgeMultiplier; edgeXIndex++)
                             {
-                                int safeInsertIndex = scanRowPinStateIndex + insertionIndex;
-                                _pinColumnData[pinIndex].Insert(safeInsertIndex, edgeXIndex < effectiveEdgeMultiplierAtVector ? defaultPinState : PinState.Unused);
+                                int pinStateIndex = scanRowPinStateIndex + insertionIndex;
+                                _pinColumnData[pinIndex].Insert(pinStateIndex, edgeXIndex < effectiveEdgeMultiplierAtVector ? defaultPinState : PinState.Unused);
                                 insertionIndex++;
                             }
                         }
@@ -506,7 +507,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         {
             if (GetVectorScanCount(vectorIndex) != 0)
             {
-                throw new FormatException(Resources.LocalizedStrings.InvalidBinaryFileFormat);
+                throw new FormatException(LocalizedStrings.InvalidBinaryFileFormat);
             }
             int effectiveEdgeMultiplierTemplate = GetEffectiveEdgeMultiplierAtVector(vectorIndex);
             if (effectiveEdgeMultiplierTemplate > MaxEdgeXForScan)
@@ -521,7 +522,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             if (scanCount <= 0 ||
                 scanPinData.Any(x => x.Count != numPinStatesPerPin))
             {
-                throw new FormatException(Resources.LocalizedStrings.InvalidBinaryFileFormat);
+                throw new FormatException(LocalizedStrings.InvalidBinaryFileFormat);
             }
 
             int templateRowPinStateIndex = GetPinStateIndex(vectorIndex, -1, 0);
@@ -549,7 +550,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
             if (scanPinData.Count != scanPinDataIndex)
             {
-                throw new FormatException(Resources.LocalizedStrings.InvalidBinaryFileFormat);
+                throw new FormatException(LocalizedStrings.InvalidBinaryFileFormat);
             }
             _rowVectorMapper.SetVectorScanCount(vectorIndex, scanCount);
             _rowVectorMapper.SetScanVectorCollapsedState(vectorIndex, true);
@@ -1035,7 +1036,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         }
 
         /// <summary>
-        /// Adds the pre-existing specified pin item to the end of the pin items for this <see cref="NationalInstruments.PatternBasedDigital.Model.VectorPinData"/>.
+        /// Adds the pre-existing specified pin item to the end of the pin items for this <see cref="VectorPinData"/>.
         /// </summary>
         /// <param name="pinItem">The new pin item.</param>
         /// <param name="pinColumns">The pin data for the new pin item, where there should be one <see cref="AutoCompressedList{PinState}"/> per pin.</param>
@@ -1119,9 +1120,9 @@ namespace NationalInstruments.PatternBasedDigital.Model
             }
 
             // Update pin item indices.
-            for (int vectorIndex = pinItemIndex + 1; vectorIndex < _pinItems.Count; vectorIndex++)
+            for (int itemIndex = pinItemIndex + 1; itemIndex < _pinItems.Count; itemIndex++)
             {
-                _pinItemNameToIndex[_pinItems[vectorIndex].Name] = vectorIndex;
+                _pinItemNameToIndex[_pinItems[itemIndex].Name] = itemIndex;
             }
         }
 
@@ -1129,7 +1130,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// Gets a pin item and removes it from the pattern.
         /// </summary>
         /// <param name="pinItemIndex">The index of the pin item to remove.</param>
-        /// <returns>Suitable data for use with <see cref="NationalInstruments.PatternBasedDigital.Model.VectorPinData.InsertPinItem"/> to restore
+        /// <returns>Suitable data for use with <see cref="InsertPinItem"/> to restore
         /// the deleted pin item (used by Undo).</returns>
         public PinItemData GetAndRemovePinItem(int pinItemIndex)
         {
@@ -1164,9 +1165,9 @@ namespace NationalInstruments.PatternBasedDigital.Model
             }
 
             // Update pin item indices.
-            for (int vectorIndex = pinItemIndex; vectorIndex < _pinItems.Count; vectorIndex++)
+            for (int itemIndex = pinItemIndex; itemIndex < _pinItems.Count; itemIndex++)
             {
-                _pinItemNameToIndex[_pinItems[vectorIndex].Name] = vectorIndex;
+                _pinItemNameToIndex[_pinItems[itemIndex].Name] = itemIndex;
             }
 
             return new PinItemData(pinItem, pinColumns, numVectorsOfEachEdgeMultiplierPerPin);
@@ -1184,8 +1185,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         {
             if (offset != 0)
             {
-                IEnumerable<int> indicesToProcess = offset > 0 ? pinItemIndices.OrderByDescending(x => x
-                    ) : pinItemIndices.OrderBy(x => x);
+                IEnumerable<int> indicesToProcess = offset > 0 ? pinItemIndices.OrderByDescending(x => x) : pinItemIndices.OrderBy(x => x);
                 foreach (int pinItemIndex in indicesToProcess)
                 {
                     PinItemData pinItemData = GetAndRemovePinItem(pinItemIndex);
@@ -1484,8 +1484,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
                             {
                                 for (int edgeXIndex = 0; edgeXIndex < displayEdgeMultiplier; edgeXIndex++)
                                 {
-                                    int safeTemplateRowPinStateIndex = templateRowPinStateIndex + edgeXIndex;
-                                    _pinColumnData[pinIndex][safeTemplateRowPinStateIndex] = edgeXIndex < effectiveEdgeMultiplier ? PinState.X : PinState.Unused;
+                                    int pinStateIndex = templateRowPinStateIndex + edgeXIndex;
+                                    _pinColumnData[pinIndex][pinStateIndex] = edgeXIndex < effectiveEdgeMultiplier ? PinState.X : PinState.Unused;
                                 }
                             }
                             _pinColumnData[pinIndex].SetRepeatedValue(scanRowPinStateIndex, PinState.Unused, scanCount * displayEdgeMultiplier);
@@ -1972,11 +1972,11 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 PinState pinStateConverted = pinStateConversion.Invoke(pinState);
 
                 bool pinIsScanPin = IsScanPin(pinStateLocation.PinIndex);
-                bool pinRowIsScanPinAndPinNotAScanPin = !pinIsScanPin && pinStateLocation.ScanIndex >= 0;
+                bool scanRowAndPinNotAScanPin = !pinIsScanPin && pinStateLocation.ScanIndex >= 0;
                 // Trying to apply state at the template row of a scan vector for a scan pin.
-                bool scanPinOnTemplateRowAndPinNotAScanPin = pinIsScanPin && pinStateLocation.ScanIndex == -1 && IsScanVector(pinStateLocation.VectorIndex);
+                bool scanPinOnTemplateRowOfScanVector = pinIsScanPin && pinStateLocation.ScanIndex == -1 && IsScanVector(pinStateLocation.VectorIndex);
 
-                if (!pinRowIsScanPinAndPinNotAScanPin && !scanPinOnTemplateRowAndPinNotAScanPin && IsValidPinStateForSet(pinStateConverted, pinStateLocation))
+                if (!scanRowAndPinNotAScanPin && !scanPinOnTemplateRowOfScanVector && IsValidPinStateForSet(pinStateConverted, pinStateLocation))
                 {
                     SetPinState(pinStateLocation, pinStateConverted);
                     // this state pinState will be stored as the old state.
