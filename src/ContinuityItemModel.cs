@@ -12,7 +12,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
     /// Represents all parameters and content of a single continuity test item within
     /// the Continuity Test user interface.
     /// </summary>
-    public class ContinuityItemModel : NationalInstruments.SourceModel.Content, IFormulaProvider
+    public class ContinuityItemModel : Content, IFormulaProvider
     {
         #region Public Constants
         /// <summary>

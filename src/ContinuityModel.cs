@@ -11,7 +11,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
     /// <summary>
     /// Represents all parameters and content of a single continuity test user interface instance.
     /// </summary>
-    public class ContinuityModel : NationalInstruments.SourceModel.Content
+    public class ContinuityModel : Content
     {
         #region Public Constants
 

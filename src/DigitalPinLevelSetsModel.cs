@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.PatternBasedDigital.Model;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
@@ -65,9 +64,9 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>Return an instance of <see cref="DigitalPinLevelSetModel"/> from an instance of <see cref="IFormulaBasedDigitalPinLevelSet"/>.</returns>
         public DigitalPinLevelSetModel AddPinLevelSet(IFormulaBasedDigitalPinLevelSet pinLevelSet)
         {
-            DigitalPinLevelSetModel m = new DigitalPinLevelSetModel(pinLevelSet);
-            this.AddComponent(m);
-            return m;
+            DigitalPinLevelSetModel newlyAdded = new DigitalPinLevelSetModel(pinLevelSet);
+            this.AddComponent(newlyAdded);
+            return newlyAdded;
         }
 
         /// <summary>

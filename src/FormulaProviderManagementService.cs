@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
-using NationalInstruments.PatternBasedDigital.Model;
 using NationalInstruments.Core;
 
 namespace NationalInstruments.PatternBasedDigital.Model

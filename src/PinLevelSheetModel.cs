@@ -30,7 +30,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <returns>The created element.</returns>
         public static PinLevelSheetModel Create(IElementCreateInfo elementCreateInfo)
         {
-            var result = (((IParsableCreateInfo)elementCreateInfo).Host == null) ? new PinLevelSheetModel() : ((IParsableCreateInfo)elementCreateInfo).Host.CreateInstance<PinLevelSheetModel>();
+            var result = (elementCreateInfo.Host == null) ? new PinLevelSheetModel() : elementCreateInfo.Host.CreateInstance<PinLevelSheetModel>();
             result.Init(elementCreateInfo);
             return result;
         }

@@ -106,7 +106,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <param name="targetItemToMoveAbove">The target item to move above.</param>
         public void MoveItem(Content itemToMove, Content targetItemToMoveAbove)
         {
-            var targetIndex = targetItemToMoveAbove == null ? Components.Count() : ListHelper.IndexOf<Element>(Components, targetItemToMoveAbove);
+            var targetIndex = targetItemToMoveAbove == null ? Components.Count() : Components.IndexOf(targetItemToMoveAbove);
             MoveComponent(targetIndex, itemToMove);
         }
     }

@@ -47,8 +47,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         public PowerSequenceItemModel AddNewPowerSequenceItem()
         {
             FormulaBasedPowerSequenceItemConfiguration newElement = new FormulaBasedPowerSequenceItemConfiguration("pin_name", string.Empty, string.Empty);
-            PowerSequenceItemModel addedItem = AddPowerSequenceItem(newElement);
-            return addedItem;
+            return AddPowerSequenceItem(newElement);
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         [XmlParserFactoryMethod(ElementName, NamespaceName)]
         public static ShmooResults Create(IElementCreateInfo elementCreateInfo)
         {
-            var result = (((IParsableCreateInfo)elementCreateInfo).Host == null) ? new ShmooResults() : ((IParsableCreateInfo)elementCreateInfo).Host.CreateInstance<ShmooResults>();
+            var result = (elementCreateInfo.Host == null) ? new ShmooResults() : elementCreateInfo.Host.CreateInstance<ShmooResults>();
             result.Init(elementCreateInfo);
             return result;
         }

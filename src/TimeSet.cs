@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.SourceModel;
@@ -71,7 +72,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 			}
 		}
 
-		private void Formula_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		private void Formula_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			switch (e.PropertyName)
 			{

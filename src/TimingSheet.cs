@@ -56,8 +56,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 			var formulaWriter = new SpecificationsFileWriter() { InstrumentAffectingSettingsOnly = true };
 			formulaWriter.WriteSpecifications(allFormulasOnWhichTheseFormulasDepend, string.Empty, memoryStream);
 			memoryStream.Position = 0;
-			var reader = new StreamReader(memoryStream);
-			return reader.ReadToEnd();
+			return new StreamReader(memoryStream).ReadToEnd();
 		}
 
 		public string Name
@@ -129,12 +128,12 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
 		public void MoveItem(Content itemToMove, Content targetItemToMoveAbove)
 		{
-			int targetItemToMoveAbove_Index;
+			int targetIndex;
 			if (targetItemToMoveAbove == null)
-				targetItemToMoveAbove_Index = Components.Count();
+				targetIndex = Components.Count();
 			else
-				targetItemToMoveAbove_Index = Components.IndexOf(targetItemToMoveAbove);
-			MoveComponent(targetItemToMoveAbove_Index, itemToMove);
+				targetIndex = Components.IndexOf(targetItemToMoveAbove);
+			MoveComponent(targetIndex, itemToMove);
 		}
 
 		public void Save(Stream stream)
