@@ -7,7 +7,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
     /// <summary>
     /// An exception indicating an invalid value in the model.
     /// </summary>
-    [global::System.Serializable]
+    [Serializable]
     public class ModelInputValidationException : Exception
     {
         /// <summary>

@@ -1,5 +1,6 @@
 using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.SourceModel.Mutation;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -12,11 +13,11 @@ namespace NationalInstruments.PatternBasedDigital.Model
     /// </summary>
     class RemoveSystemInfoDefinitionSingletonFromProjectMutation : ForwardMutation
     {
-        public RemoveSystemInfoDefinitionSingletonFromProjectMutation() : base("4.6.0f0", new System.DateTime(2019, 10, 18)) {
+        public RemoveSystemInfoDefinitionSingletonFromProjectMutation() : base("4.6.0f0", new DateTime(2019, 10, 18)) {
         }
 
         /// <inheritdoc />
-        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, System.Version> addedNamespaces)
+        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces)
         {
             addedNamespaces = null;
             var isMutated = false;

@@ -1,19 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using NationalInstruments.SourceModel.Mutation;
-using NationalInstruments.PatternBasedDigital.Model;
-
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
     internal class ShmooTypeDefaultValueChangeMutation : ForwardMutation
     {
         public ShmooTypeDefaultValueChangeMutation()
-            : base("4.0.0d0", new System.DateTime(2015, 10, 28))
+            : base("4.0.0d0", new DateTime(2015, 10, 28))
         { }
 
         /// <inheritdoc />
-        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, System.Version> addedNamespaces)
+        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces)
         {
             addedNamespaces = null;
             var isMutated = false;

@@ -1,19 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using NationalInstruments.SourceModel.Mutation;
-using NationalInstruments.PatternBasedDigital.Model;
-
 
 namespace NationalInstruments.PatternBasedDigital.Model
 {
     internal class ShmooTypeRemoveStepSizeMutation : ForwardMutation
     {
         public ShmooTypeRemoveStepSizeMutation()
-            : base("4.5.0f0", new System.DateTime(2016, 9, 3))
+            : base("4.5.0f0", new DateTime(2016, 9, 3))
         { }
 
         /// <inheritdoc />
-        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, System.Version> addedNamespaces)
+        public override bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces)
         {
             addedNamespaces = null;
             var isMutated = false;

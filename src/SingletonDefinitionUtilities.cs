@@ -24,7 +24,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             BindingKeyword bindingKeyword,
             string newEnvoyName)
         {
-            NationalInstruments.Core.Log.Assert(
+            Log.Assert(
                 575117853,
                 project != null && !project.IsDefault,
                 "There must always be a project.");
@@ -45,12 +45,11 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         private static Envoy TryGetSharedSingletonEnvoy(Project project, string envoyName)
         {
-            var ret = project
+            return project
                 .ActiveTarget
                 .TargetScope
-                .Resolve(new NationalInstruments.Core.QualifiedName(envoyName))
+                .Resolve(new QualifiedName(envoyName))
                 .FirstOrDefault();
-            return ret;
         }
 
         /// <summary>
@@ -74,12 +73,12 @@ namespace NationalInstruments.PatternBasedDigital.Model
         {
             var documentManager = host.GetSharedExportedValue<IDocumentManager>();
             var project = documentManager.ActiveProject;
-            NationalInstruments.Core.Log.Assert(
+            Log.Assert(
                 1213842908,
                 project != null && !project.IsDefault,
                 "There must always be a project.");
             var ret = TryGetSharedSingletonEnvoy(project, envoyName);
-            NationalInstruments.Core.Log.Assert(
+            Log.Assert(
                 3104616368,
                 ret != null,
                 "There should always be a singleton document or the location we are creating it is wrong.");

@@ -55,8 +55,8 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 _primaryChannelGroup = _tdmsFileManager.TdmsFile.GetChannelGroups()[0];
 
                 var versionProperty = _primaryChannelGroup.GetProperty("NI_DigiPat_Version");
-                var str = versionProperty == null ? "1.0.0" : versionProperty.GetValue<string>();
-                if (!Version.TryParse(str, out _tdmsFileVersion))
+                var versionString = versionProperty == null ? "1.0.0" : versionProperty.GetValue<string>();
+                if (!Version.TryParse(versionString, out _tdmsFileVersion))
                 {
                     throw new InvalidOperationException(LocalizedStrings.WaveformDataAccessor_Error_InvalidVersionFormat);
                 }

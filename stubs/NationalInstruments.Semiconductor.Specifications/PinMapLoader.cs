@@ -1,4 +1,5 @@
 // Stand-in for the NI semiconductor specifications library (NationalInstruments.Semiconductor.Specifications): reads a .pinmap file (the public pin map XML format).
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -104,7 +105,7 @@ namespace NationalInstruments.Semiconductor.Specifications
             return value;
         }
 
-        private static Dictionary<string, T> Unique<T>(string path, IEnumerable<T> items, System.Func<T, string> getName)
+        private static Dictionary<string, T> Unique<T>(string path, IEnumerable<T> items, Func<T, string> getName)
         {
             var result = new Dictionary<string, T>();
             foreach (var item in items)
