@@ -276,10 +276,10 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Adds the values in the specified list to the end of this list.
         /// </summary>
-        /// <param name="item"> The list to get values from to add to the end of this list. </param>
-        public void AddRange(IList<T> item)
+        /// <param name="list"> The list to get values from to add to the end of this list. </param>
+        public void AddRange(IList<T> list)
         {
-            InsertRange(Count, item);
+            InsertRange(Count, list);
         }
 
         /// <summary>

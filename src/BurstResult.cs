@@ -44,7 +44,7 @@ public class BurstResult : Content, IPatternTransactional
 
     private HashSet<string> _maskedPinNames = new HashSet<string>();
 
-    #region public partial Boolean
+    #region IPatternTransactional
 
     private const string ElementName = "BurstResult";
     public const string NamespaceName = "http://www.ni.com/PatternBasedDigital";
@@ -60,11 +60,11 @@ public class BurstResult : Content, IPatternTransactional
     [XmlParserFactoryMethod(ElementName, NamespaceName)]
     public static new BurstResult Create(IElementCreateInfo elementCreateInfo)
     {
-        var addIn = elementCreateInfo.Host == null
+        var burstResult = elementCreateInfo.Host == null
             ? new BurstResult()
             : elementCreateInfo.Host.CreateInstance<BurstResult>();
-        addIn.Init(elementCreateInfo);
-        return addIn;
+        burstResult.Init(elementCreateInfo);
+        return burstResult;
     }
 
     /// <summary>
@@ -480,15 +480,13 @@ public class BurstResult : Content, IPatternTransactional
     public long[] GetVectorCycleNumbers(int vectorIndex, int scanIndex)
     {
         Log.Assert(0, scanIndex == -1, "Vectors in BurstResult must be parallel.");
-        var value = _burstResults[vectorIndex].Cycle;
-        return new[] { value };
+        return new[] { _burstResults[vectorIndex].Cycle };
     }
 
     public string GetVectorCycleNumbersDisplayString(int vectorIndex, int scanIndex)
     {
         Log.Assert(0, scanIndex == -1, "Vectors in BurstResult must be parallel.");
-        var value = _burstResults[vectorIndex].Cycle;
-        return value.ToString(CultureInfo.InvariantCulture);
+        return _burstResults[vectorIndex].Cycle.ToString(CultureInfo.InvariantCulture);
     }
 
     public long GetBurstResultCycleNumber(int burstResultIndex)
@@ -1463,7 +1461,7 @@ public class BurstResult : Content, IPatternTransactional
     /// <returns></returns>
     public PinState GetExpectedHRAMPinStateForPin(int vectorIndex, string pinName, int edgeXIndex)
     {
-        if (edgeXIndex >= 2)
+        if (edgeXIndex >= VectorPinData.MaxEdgeX)
         {
             throw new ArgumentOutOfRangeException("edgeXIndex");
         }
@@ -1478,7 +1476,7 @@ public class BurstResult : Content, IPatternTransactional
 
     public PinState GetActualHRAMPinStateForPin(int vectorIndex, string pinName, int edgeXIndex)
     {
-        if (edgeXIndex >= 2)
+        if (edgeXIndex >= VectorPinData.MaxEdgeX)
         {
             throw new ArgumentOutOfRangeException("edgeXIndex");
         }

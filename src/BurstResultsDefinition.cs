@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Xml.Linq;
 
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel;
@@ -16,7 +17,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         private const string ElementName = "BurstResultsDefinition";
         private const string EnvoyName = "BurstResults";
 
-        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(ElementName, "http://www.ni.com/PatternBasedDigital");
+        public override XName XmlElementName => XName.Get(ElementName, "http://www.ni.com/PatternBasedDigital");
 
         public override BindingKeyword ModelDefinitionType => ModelDefinitionTypeBindingKeyword;
 
@@ -36,7 +37,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             this.AddComponent(burstResults);
         }
 
-        public override System.Collections.Generic.IEnumerable<Element> ComponentsForGenerate(SourceModel.Persistence.ElementGenerationOptions options)
+        public override IEnumerable<Element> ComponentsForGenerate(SourceModel.Persistence.ElementGenerationOptions options)
         {
             return base.ComponentsForGenerate(options).Where(element => !(element is BurstResults));
         }

@@ -30,7 +30,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Enumerates the child elements of this element.
         /// </summary>
-        public override System.Collections.Generic.IEnumerable<Element> Components => _components;
+        public override IEnumerable<Element> Components => _components;
 
         /// <summary>
         /// Returns the same instance as this class.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using NationalInstruments.Core;
@@ -69,7 +70,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                 if (_tdmsFileVersion != new Version("1.0.0"))
                 {
                     throw new InvalidOperationException(string.Format(
-                        System.Globalization.CultureInfo.CurrentCulture,
+                        CultureInfo.CurrentCulture,
                         LocalizedStrings.WaveformDataAccessor_Error_UnsupportedVersionNumber,
                         _tdmsFileVersion,
                         "1.0.0"));
@@ -92,14 +93,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
             return LongPathFile.Exists(referencedFileService.StoragePath)
                  ? new CaptureWaveformDataAccessor(referencedFileService.StoragePath)
-                 : default(CaptureWaveformDataAccessor);
+                 : null;
         }
 
         private InvalidOperationException CreateNewExceptionWithTdmsErrorPrefix(Exception exception)
         {
             return new InvalidOperationException(
                 string.Format(
-                    System.Globalization.CultureInfo.CurrentCulture,
+                    CultureInfo.CurrentCulture,
                     LocalizedStrings.FileDataAccessor_ErrorPrefix,
                     _tdmsLoadedFilePath,
                     exception.Message),
@@ -114,7 +115,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
             {
                 throw new InvalidOperationException(
                     string.Format(
-                        System.Globalization.CultureInfo.CurrentCulture,
+                        CultureInfo.CurrentCulture,
                         LocalizedStrings.TdmsFileDataAccessor_Error_MissingProperty,
                         propertyName));
             }

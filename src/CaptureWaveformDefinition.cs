@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel;
@@ -14,7 +15,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
 
         private const string ElementName = "CaptureWaveformDefinition";
 
-        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(ElementName, "http://www.ni.com/PatternBasedDigital");
+        public override XName XmlElementName => XName.Get(ElementName, "http://www.ni.com/PatternBasedDigital");
         
         /// <summary>
         /// Creates a new <see cref="CaptureWaveformDefinition"/>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using NationalInstruments.Core;
 using NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Parser;
 
 namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
@@ -109,7 +110,7 @@ namespace NationalInstruments.PatternBasedDigital.Model.Compiler.FrontEnd.Lex
                 var descriptionProperty = classType.GetProperty("Description", BindingFlags.Static | BindingFlags.Public);
                 if (descriptionProperty == null)
                 {
-                    Core.Log.Assert(0, false, String.Format("The class {0} does not contain a static " +
+                    Log.Assert(0, false, String.Format("The class {0} does not contain a static " +
                                                             "Description property. All Opcode classes must contain such a property.", classType.FullName));
                 }
                 OpcodeTokenKindDescriptions.Add(kind, (string)descriptionProperty?.GetValue(null));

@@ -391,7 +391,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
         {
             PropertyChangedEventHandler handler = PropertyChanged;
 
-            if (!ReferenceEquals(handler, null))
+            if (handler != null)
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
@@ -962,14 +962,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public IEnumerable<ColumnInfo> DCPowerPinColumnInfo
         {
-            get { return _dCPowerPinColumnInfo; }
+            get { return _dcPowerPinColumnInfo; }
             set
             {
                 var newValue = new List<ColumnInfo>(value);
-                if (!ValueTypeOnlySequenceEqual(newValue, _dCPowerPinColumnInfo))
+                if (!ValueTypeOnlySequenceEqual(newValue, _dcPowerPinColumnInfo))
                 {
-                    var oldValue = _dCPowerPinColumnInfo;
-                    _dCPowerPinColumnInfo = newValue;
+                    var oldValue = _dcPowerPinColumnInfo;
+                    _dcPowerPinColumnInfo = newValue;
 
                     TransactionRecruiter.EnlistPropertyItem(this,
                         nameof(DCPowerPinColumnInfo),
@@ -977,7 +977,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                         newValue,
                         (c, reason) =>
                         {
-                            _dCPowerPinColumnInfo = c;
+                            _dcPowerPinColumnInfo = c;
                         },
                         FlagsObject<TransactionHints>.None);
                 }
@@ -989,14 +989,14 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// </summary>
         public IEnumerable<SortDescription> DCPowerPinSortDescriptions
         {
-            get { return _dCPowerPinSortDescriptions; }
+            get { return _dcPowerPinSortDescriptions; }
             set
             {
                 var newValue = new List<SortDescription>(value);
-                if (!ValueTypeOnlySequenceEqual(newValue, _dCPowerPinSortDescriptions))
+                if (!ValueTypeOnlySequenceEqual(newValue, _dcPowerPinSortDescriptions))
                 {
-                    var oldValue = _dCPowerPinSortDescriptions;
-                    _dCPowerPinSortDescriptions = newValue;
+                    var oldValue = _dcPowerPinSortDescriptions;
+                    _dcPowerPinSortDescriptions = newValue;
 
                     TransactionRecruiter.EnlistPropertyItem(this,
                         nameof(DCPowerPinSortDescriptions),
@@ -1004,7 +1004,7 @@ namespace NationalInstruments.PatternBasedDigital.Model
                         newValue,
                         (c, reason) =>
                         {
-                            _dCPowerPinSortDescriptions = c;
+                            _dcPowerPinSortDescriptions = c;
                         },
                         FlagsObject<TransactionHints>.None);
                 }
@@ -1017,12 +1017,12 @@ namespace NationalInstruments.PatternBasedDigital.Model
         /// <summary>
         /// Models the stored grid configuration
         /// </summary>
-        private List<ColumnInfo> _dCPowerPinColumnInfo = new List<ColumnInfo>();
+        private List<ColumnInfo> _dcPowerPinColumnInfo = new List<ColumnInfo>();
 
         /// <summary>
         /// Models the stored grid sortings
         /// </summary>
-        private List<SortDescription> _dCPowerPinSortDescriptions = new List<SortDescription>();
+        private List<SortDescription> _dcPowerPinSortDescriptions = new List<SortDescription>();
         #endregion Column and Sort Info
         #endregion DCPowerPin
 
